@@ -1,0 +1,8 @@
+using System.Drawing.Drawing2D;
+using System.Windows.Forms;
+
+namespace Apuesta.Taquilla.UI
+{
+    /// <summary>Estilo del botón del encabezado (SRS-TAQ-001 RF-044): cómo pesa la acción.</summary>
+    internal enum EstiloBoton { Dorado, Contorno, Suave }
+}

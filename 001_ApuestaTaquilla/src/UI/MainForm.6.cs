@@ -1,0 +1,126 @@
+/*
+ * Applies the refreshed look to the main window: cards are painted as rounded shapes over their
+ * parent's colour, the currency and game-type selectors are filled from the catalogue, and a set
+ * of panels switches between white and dollar green. The shared field _superficieR holds the
+ * current surface colour. RenovadoDivisa changes it and then invalidates the panels, and the card
+ * painters read it on every paint. Every method returns at once when _renovado is false.
+ */
+using Apuesta.Contracts;
+using Apuesta.Taquilla.Domain;
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Linq;
+using System.Windows.Forms;
+
+namespace Apuesta.Taquilla.UI
+{
+    /// <summary>
+    /// Ventana principal de la taquilla.
+    /// Panel izquierdo: lista de sorteos. Centro: figura, número y monto. Derecho: jugadas.
+    /// </summary>
+    public partial class MainForm : Form
+    {
+        /// <summary>Tarjeta con esquinas redondeadas que no se mueve, blanca o verde dólar.</summary>
+        private void Tarjeta(Panel p, int relleno)
+        {
+            p.BackColor = _superficieR;
+            p.BorderStyle = BorderStyle.None;
+            if (relleno > 0) p.Padding = new Padding(relleno);
+            EstiloModerno.DobleBuffer(p);
+            // The handler reads _superficieR on each paint, not the colour set above, so a later
+            // currency change shows on the next repaint. The area outside the corners takes the
+            // parent's colour, or Rn.Fondo without a parent.
+            p.Paint += (o, e) =>
+            {
+                var color = p.Parent?.BackColor ?? Rn.Fondo;
+                e.Graphics.Clear(color);
+                EstiloModerno.Suave(e.Graphics);
+                EstiloModerno.Rellenar(e.Graphics,
+                    new System.Drawing.RectangleF(0.5f, 0.5f, p.Width - 1.5f, p.Height - 1.5f),
+                    EstiloModerno.S(10), _superficieR, Rn.Borde);
+            };
+            // The rounded shape depends on the size, so a resize must repaint the whole card.
+            p.Resize += (o, e) => p.Invalidate();
+        }
+
+        /// <summary>Muestra las divisas convenidas y las pestañas (tipos de juego) propias de la divisa activa.</summary>
+        private void RenovadoRefrescar()
+        {
+            if (!_renovado || _cat == null) return;
+            int idx = _divisa == null ? -1 : _cat.Divisas.FindIndex(d => d.Id == _divisa.Id);
+            segDivisasR.Poner(_cat.Divisas.Select(d => d.Codigo), idx);
+            var lista = _divisa == null ? new List<string>() : _cat.Pestanas(_divisa.Id);
+            // The type selector shows only with more than one tab and a current tab. With a single
+            // tab it gets an empty list and is hidden together with its spacer.
+            bool mostrar = lista.Count > 1 && _pestana != null;
+            segTiposR.Poner(mostrar ? lista : new List<string>(), mostrar ? lista.IndexOf(_pestana) : -1);
+            if (segTiposR.Visible != mostrar) segTiposR.Visible = pnlEspacioTiposR.Visible = mostrar;
+            // El botón de tripletas sólo aparece cuando hay tripletas a la venta.
+            bool hayTrip = _cat.HayTripletas;
+            btnTripletaR.Visible = hayTrip;
+            float altoTrip = hayTrip ? EstiloModerno.S(56) : 0f;
+            // Row 4 gets EstiloModerno.S(56) when triplets exist and 0 otherwise. It is written
+            // only when it differs by more than half a pixel, so an unchanged refresh leaves the
+            // layout alone.
+            if (Math.Abs(tlpCentro.RowStyles[4].Height - altoTrip) > 0.5f) tlpCentro.RowStyles[4].Height = altoTrip;
+        }
+
+        /// <summary>Recolorea de blanco a verde dólar (o de vuelta) todos los paneles que reaccionan a la divisa.</summary>
+        private void RenovadoDivisa(bool usd)
+        {
+            if (!_renovado) return;
+            // Verde dólar en dólares; blanca en las demás divisas.
+            var dolar = usd ? EstiloModerno.VerdeDolar : Color.White;
+            // El texto de las jugadas se queda oscuro en ambas divisas.
+            lvJugadas.ForeColor = Rn.Texto;
+            // Nothing to recolour when the surface and the list already have the target colour;
+            // the text colour above is still applied.
+            if (dolar == _superficieR && lvJugadas.BackColor == dolar) return;
+            _superficieR = dolar;
+            foreach (Control c in new Control[] {pnlSorteos, segDivisasR, segTiposR, pnlEspacioTiposR, lblSorteos, lstSorteos,
+                lblSeleccionados, lstSeleccionados, pnlFigura, lblNumeroFigura, lblNombreFigura, lblCupo, pnlEntrada,
+                lblNumero, lblMonto, chkPermuta, pnlDerecho, pnlResumen, lvJugadas })
+                c.BackColor = dolar;
+            // The rounded panel paints its own fill, so its colour goes through Relleno rather
+            // than BackColor.
+            tarSeleccionadosR.Relleno = dolar;
+            foreach (Control c in new Control[] {pnlSorteos, tarSeleccionadosR, pnlFigura, pnlEntrada, pnlDerecho})
+                c.Invalidate(true);
+        }
+
+        /// <summary>Vuelve a pintar las filas alternas según el fondo actual de la lista.</summary>
+        private void RenovadoJugadas()
+        {
+            if (!_renovado) return;
+            Color txt = lvJugadas.BackColor;
+            // Even rows take the list background and odd rows a shade: on white, rows 0,1,2 get
+            // White, Rn.Alterna, White; on any other background Rn.AlternaDolar is the shade.
+            Color alt = txt == Color.White ? Rn.Alterna : Rn.AlternaDolar;
+            for (int i = 0; i < lvJugadas.Items.Count; i++)
+                lvJugadas.Items[i].BackColor = i % 2 == 0 ? txt : alt;
+        }
+
+        /// <summary>Enciende o apaga los controles de la interfaz renovada.</summary>
+        private void RenovadoHabilitar(bool habilitar)
+        {
+            if (!_renovado) return;
+            segDivisasR.Enabled = segTiposR.Enabled = habilitar;
+            btnQuitarR.Enabled = btnLimpiarR.Enabled = btnEditarR.Enabled = btnImprimirR.Enabled = habilitar;
+            btnTripletaR.Enabled = habilitar;
+        }
+
+        #region Agregar jugada
+
+        /// <summary>
+        /// Result of adding plays: how many were added and the warnings gathered along the way.
+        /// </summary>
+        private sealed class ResultadoAgregar
+        {
+            public int Agregadas;
+            public readonly List<string> Avisos = new List<string>();
+        }
+
+        #endregion
+    }
+}
