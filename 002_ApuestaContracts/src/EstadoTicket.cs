@@ -15,6 +15,8 @@ public static class EstadoTicket
     /// </summary>
     public const int Vendido = 0;
     public const int Ganador = 1;
+    /// <summary>Los que todavía se pueden pagar.</summary>
+    public const int Activo = Ganador;
     public const int Pagado = 2;
     public const int Perdedor = 3;
 

@@ -221,7 +221,7 @@ namespace Apuesta.Taquilla.Infrastructure
         /// <summary>
         /// juegoId is added to the query only when it has a value.
         /// </summary>
-        public Task<ApiResult<List<ResultadoDto>>> ResultadosAsync(DateTime fecha, int? juegoId) =>
+        public Task<ApiResult<List<ResultadoDto>>> ResultadosAsync(DateTime fecha, int? juegoId = null) =>
             EnviarAsync<List<ResultadoDto>>(HttpMethod.Get,
                 "api/v1/resultados?fecha=" + Fecha(fecha) + (juegoId.HasValue ? "&juegoId=" + juegoId.Value : string.Empty));
 

@@ -447,6 +447,41 @@ namespace Apuesta.Taquilla.UI
             }
         }
 
+        /// <summary>Anota si la última llamada a la API respondió; en el diseño moderno lo muestra el chip de la cabecera.</summary>
+        private void MarcarConexionM(bool ok)
+        {
+            _enLinea = ok;
+            if (!ModernoListo) return;
+            // "En línea" and "Sin conexión" differ in width, so the buttons are laid out again.
+            AcomodarBarraM();
+            pnlCabeceraM.Invalidate();
+        }
+
+        /// <summary>Cada segundo: repinta el reloj de la cabecera y las cuentas regresivas de los sorteos.</summary>
+        private void ModernoReloj()
+        {
+            if (!ModernoListo) return;
+            pnlCabeceraM.Invalidate();
+            lstSorteosM.Invalidate();
+            // Once a minute (and on the first tick) the date may have changed: its width moves the
+            // clock box, and the ticket card shows it too.
+            if (_segundosM++ % 60 == 0)
+            {
+                AcomodarBarraM();
+                tarTicketM.Invalidate();
+            }
+        }
+
+        /// <summary>Apaga o enciende los controles modernos mientras se vende (el menú clásico está oculto).</summary>
+        private void ModernoHabilitar(bool habilitar)
+        {
+            if (!ModernoListo) return;
+            foreach (Control c in _lateralM.Concat<Control>(_rapidosM).Concat(new Control[] { btnEditarM, btnQuitarM,
+                btnLimpiarM, btnImprimirM, btnAgregarM, segDivisasM, segTiposM, segFiltroM, lstSorteosM, lnkLimpiarSeleccionM,
+                grillaM, lnkQuitarElegidasM, txtBuscarSorteoM, txtBuscarFiguraM }))
+                c.Enabled = habilitar;
+        }
+
         private void PintarCabeceraM(object sender, PaintEventArgs e)
         {
             var rc = ((Control)sender).ClientRectangle;

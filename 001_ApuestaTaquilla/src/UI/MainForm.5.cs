@@ -220,6 +220,33 @@ namespace Apuesta.Taquilla.UI
             lstSorteosM.EndUpdate();
         }
 
+        /// <summary>Pone el diseño moderno al día con la divisa, la pestaña y los sorteos actuales.</summary>
+        private void ModernoRefrescar()
+        {
+            if (!ModernoListo || _cat == null) return;
+            int idx = _divisa == null ? -1 : _cat.Divisas.FindIndex(d => d.Id == _divisa.Id);
+            segDivisasM.Poner(_cat.Divisas.Select(d => d.Codigo), idx);
+            var lista = _divisa == null ? new List<string>() : _cat.Pestanas(_divisa.Id);
+            // As in RenovadoRefrescar, the types strip shows only with more than one tab and a
+            // current tab; AcomodarCentroTopM reads _hayPestanasM to show or hide it.
+            _hayPestanasM = lista.Count > 1 && _pestana != null;
+            segTiposM.Poner(_hayPestanasM ? lista : new List<string>(), _hayPestanasM ? lista.IndexOf(_pestana) : -1);
+            _dolarM = _divisa == null ? (bool?)null : _divisa.Codigo == "USD";
+            RefrescarListaSorteosM();
+            int n = lstSeleccionados.Items.Count;
+            lblSeleccionM.Text = n == 1 ? "1 seleccionado" : n + " seleccionados";
+            RefrescarGrillaM();
+            // Quick amounts follow the currency, and the entry row is laid out again because the
+            // Permuta box may have appeared or gone.
+            ActualizarRapidosM();
+            AcomodarEntradaM();
+            ActualizarInfoM();
+            ActualizarBotonAgregarM();
+            AcomodarCentroTopM();
+            // The Tripleta button joins or leaves the header row when the catalogue changes.
+            if (btnTripletaM.Visible != _cat.HayTripletas) AcomodarBarraM();
+        }
+
         // ==============================================================
         // Selección de divisa y pestañas del centro
         // ==============================================================

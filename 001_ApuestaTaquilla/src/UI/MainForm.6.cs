@@ -110,6 +110,109 @@ namespace Apuesta.Taquilla.UI
             btnTripletaR.Enabled = habilitar;
         }
 
+        /// <summary>
+        /// Diseño clásico renovado: menú marino, tarjetas redondeadas, selectores de divisa y de
+        /// pestaña en lugar de las pestañas viejas, botones bajo las jugadas y botón de tripletas.
+        /// </summary>
+        private void AplicarClasicoRenovado()
+        {
+            SuspendLayout();
+            BackColor = Rn.Fondo;
+            tlpPrincipal.Padding = new Padding(EstiloModerno.S(5));
+            // MenuClasicoRenovado styles bar items by Tag: a gold pill and an outlined box.
+            menu.Renderer = new MenuClasicoRenovado();
+            mnuTripleta.Tag = "dorado";
+            mnuCerrarSesion.Tag = "borde";
+            pnlInferior.BackColor = lblImprimiendo.BackColor = Rn.Marino;
+            lblFecha.BackColor = lblHora.BackColor = Rn.MarinoOscuro;
+
+            // Divisas y pestañas: selectores segmentados en lugar de tabDivisas (tabTipos nunca se muestra).
+            tabDivisas.Visible = false;
+            segDivisasR = new Segmentado { Dock = DockStyle.Top, Height = EstiloModerno.S(36) };
+            segDivisasR.ColorDe = i => _cat != null && i >= 0 && i < _cat.Divisas.Count ? Catalogo.ColorDivisa(_cat.Divisas[i]) : Rn.Marino;
+            // ElegirDivisaM reads no modern control: it confirms, syncs tabDivisas and calls CambiarDivisa.
+            segDivisasR.Elegido += ElegirDivisaM;
+            // Starts hidden: before the form is shown Visible reads false, and RenovadoRefrescar
+            // only writes it when it differs.
+            segTiposR = new Segmentado { Dock = DockStyle.Top, Height = EstiloModerno.S(34), ColorDe = i => Rn.Marino, Visible = false };
+            segTiposR.Elegido += i =>
+            {
+                if (_vendiendo || i < 0 || i >= segTiposR.Items.Count || segTiposR.Items[i] == _pestana) return;
+                // ActualizarPestanas, inside RefrescarSorteos, brings tabTipos in step with _pestana.
+                _pestana = segTiposR.Items[i];
+                RefrescarSorteos();
+                txtNumero.Focus();
+            };
+            pnlEspacioTiposR = new Panel { Dock = DockStyle.Top, Height = EstiloModerno.S(6), Visible = false };
+            // Docking starts from the last child added: currency on top, then the spacer and the types.
+            pnlSorteos.Controls.AddRange(new Control[] { segTiposR, pnlEspacioTiposR, segDivisasR });
+
+            // The labels were white on coloured strips; on the cards they are dark.
+            lblSorteos.ForeColor = lblSeleccionados.ForeColor = lblNumero.ForeColor = lblMonto.ForeColor = chkPermuta.ForeColor = Rn.Texto;
+            lstSorteos.BorderStyle = lstSeleccionados.BorderStyle = BorderStyle.None;
+            lvJugadas.BorderStyle = BorderStyle.None;
+            Tarjeta(pnlSorteos, EstiloModerno.S(8));
+            Tarjeta(pnlFigura, EstiloModerno.S(4));
+            Tarjeta(pnlEntrada, 0);
+
+            // Seleccionados: etiqueta y lista en una tarjeta que ocupa las dos primeras filas del centro.
+            tarSeleccionadosR = new PanelRedondo { Dock = DockStyle.Fill, Margin = Padding.Empty, Padding = new Padding(EstiloModerno.S(8)), Borde = Rn.Borde };
+            lblSeleccionados.Dock = DockStyle.Top;
+            tarSeleccionadosR.Controls.AddRange(new Control[] { lstSeleccionados, lblSeleccionados });
+            tlpCentro.Controls.Add(tarSeleccionadosR, 0, 0);
+            tlpCentro.SetRowSpan(tarSeleccionadosR, 2);
+
+            // Row 4 of tlpCentro is reserved for it; RenovadoRefrescar shows it and sizes the row.
+            btnTripletaR = new BotonTripleta { Dock = DockStyle.Fill, Margin = new Padding(0, EstiloModerno.S(6), 0, 0) };
+            btnTripletaR.Click += mnuTripleta_Click;
+            tlpCentro.Controls.Add(btnTripletaR, 0, 4);
+
+            // Botones de la lista de jugadas, en una fila al pie de la tarjeta derecha.
+            Button Boton(string texto, string imagen, EventHandler clic)
+            {
+                var b = new Button
+                {
+                    Text = texto, TabStop = false, FlatStyle = FlatStyle.Flat, Cursor = Cursors.Hand,
+                    BackColor = Color.White, ForeColor = Rn.Texto, Font = EstiloModerno.F(9.75f, FontStyle.Bold),
+                    Image = ImageStore.Miniatura(imagen, ImageStore.Get(imagen), EstiloModerno.S(18)),
+                    TextImageRelation = TextImageRelation.ImageBeforeText,
+                };
+                b.FlatAppearance.BorderColor = Rn.BordeCampo;
+                // Focus goes back to the number first, so Enter never repeats the button and a
+                // dialog opened by the handler returns to the number box.
+                b.Click += (o, a) => txtNumero.Focus();
+                b.Click += clic;
+                pnlDerecho.Controls.Add(b);
+                return b;
+            }
+            btnEditarR = Boton("Editar", ImageStore.Lapiz, Editar_Click);
+            btnQuitarR = Boton("Quitar", ImageStore.QuitarFila, Quitar_Click);
+            btnLimpiarR = Boton("Limpiar", ImageStore.Papelera, Limpiar_Click);
+            btnImprimirR = Boton("Imprimir (F12)", ImageStore.Imprimir, Imprimir_Click);
+            btnImprimirR.BackColor = btnImprimirR.FlatAppearance.BorderColor = Rn.Dorado;
+            btnImprimirR.ForeColor = Rn.TextoDorado;
+            int m = EstiloModerno.S(8), alto = EstiloModerno.S(40);
+            Tarjeta(pnlDerecho, m);
+            // The docked list and summary stop above the button row, which is placed by hand.
+            pnlDerecho.Padding = new Padding(m, m, m, 2 * m + alto);
+            var botones = new[] { btnEditarR, btnQuitarR, btnLimpiarR, btnImprimirR };
+            Action acomodar = () =>
+            {
+                // Four equal parts with gaps of m; Imprimir takes the rounding remainder.
+                int ancho = (pnlDerecho.Width - 5 * m) / 4;
+                for (int i = 0; i < 4; i++)
+                    botones[i].SetBounds(m + i * (ancho + m), pnlDerecho.Height - m - alto,
+                        i < 3 ? ancho : pnlDerecho.Width - 5 * m - 3 * ancho, alto);
+            };
+            pnlDerecho.Resize += (o, a) => acomodar();
+            acomodar();
+
+            _renovado = true;
+            // Gives every card and list the white surface at once, even before a currency exists.
+            RenovadoDivisa(false);
+            ResumeLayout(true);
+        }
+
         #region Agregar jugada
 
         /// <summary>

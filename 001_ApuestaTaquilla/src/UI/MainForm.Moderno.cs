@@ -360,6 +360,15 @@ namespace Apuesta.Taquilla.UI
             if (colMonto.Width != 0) colMonto.Width = 0;
         }
 
+        /// <summary>Tras rehacer la lista de jugadas: ajusta la columna y repinta la tarjeta del ticket.</summary>
+        private void ModernoJugadas()
+        {
+            if (!ModernoListo) return;
+            // New rows can bring or remove the scrollbar, and the "Sorteos" box is counted on paint.
+            AjustarColumnasM();
+            tarTicketM.Invalidate();
+        }
+
         /// <summary>Título, fecha, línea punteada, cajas de conteo y total a pagar del ticket.</summary>
         private void PintarTicketM(object sender, PaintEventArgs e)
         {
