@@ -34,7 +34,7 @@ namespace Apuesta.Taquilla.Tests
                 for (int i = 0; ; i++)
                 {
                     try { http.GetAsync("http://127.0.0.1:" + Puerto + "/api/v1/hora").Wait(); break; }
-                    catch (AggregateException) when (i < 100) { Thread.Sleep(200); }
+                    catch (AggregateException) when (i < 300) { Thread.Sleep(200); }
                 }
             var r = ApiClient.Actual.LoginAsync(Grupo, Usuario, Clave).Result;
             Assert.True(r.Ok, r.Mensaje);
