@@ -1,3 +1,5 @@
+using System;
+using Apuesta.Contracts;
 using Apuesta.Taquilla.Infrastructure;
 using Xunit;
 
@@ -22,6 +24,30 @@ namespace Apuesta.Taquilla.Tests
             Assert.Equal(401, mal.StatusCode);
             Assert.Equal("INVALID_CREDENTIALS", mal.Code);
             Assert.False(string.IsNullOrEmpty(mal.Error.Message));
+        }
+
+        [Fact]
+        public void Un401DeUnaLlamadaConSesionFuerzaElCierreYUnLoginFallidoNo()
+        {
+            ApiError recibido = null;
+            Action<ApiError> h = e => recibido = e;
+            ApiClient.Actual.SesionInvalida += h;
+            try
+            {
+                ApiClient.Actual.CerrarSesion();
+                Assert.Equal(401, ApiClient.Actual.SesionAsync().Result.StatusCode);
+                Assert.Equal("SESSION_EXPIRED", recibido?.Code);
+
+                recibido = null;
+                Assert.False(ApiClient.Actual.LoginAsync(ServidorFixture.Grupo, ServidorFixture.Usuario, "otra").Result.Ok);
+                Assert.Null(recibido);
+            }
+            finally
+            {
+                ApiClient.Actual.SesionInvalida -= h;
+                ApiClient.Actual.LoginAsync(ServidorFixture.Grupo, ServidorFixture.Usuario, ServidorFixture.Clave).Wait();
+            }
+            Assert.True(ApiClient.Actual.SesionAsync().Result.Ok);
         }
 
         [Fact]
