@@ -90,7 +90,10 @@ public sealed class Almacen
         _s = JsonSerializer.Deserialize<Semilla>(File.ReadAllText(rutaSemilla), json);
     }
 
-    public static DateTime Ahora => DateTime.Now;
+    /// <summary>How far the admin moved this stand-in's clock forward (POST api/v1/admin/reloj).</summary>
+    public static TimeSpan Adelanto { get; set; }
+
+    public static DateTime Ahora => DateTime.Now + Adelanto;
 
     // ====== catálogo y sorteos ======
     private JuegoSemilla Juego(int id) => _s.Juegos.FirstOrDefault(j => j.Id == id);

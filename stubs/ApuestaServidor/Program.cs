@@ -3,7 +3,8 @@
  * taquilla client calls (api/v1/...) from the data in seed.json and keeps sessions, tickets and
  * results in memory while it runs. It listens on 127.0.0.1, on the port given as the first
  * argument or the Port setting (default 5080). Results are recorded with POST api/v1/resultados
- * and the X-Admin-Key header (AdminKey setting), as the real server gets them from its admin side.
+ * and the X-Admin-Key header (AdminKey setting), as the real server gets them from its admin side;
+ * with the same key, POST api/v1/admin/reloj?minutos=N moves this stand-in's clock N minutes forward.
  * JSON is camelCase with explicit nulls, and dates go out as yyyy-MM-ddTHH:mm:ss without a zone.
  */
 using System.Globalization;
@@ -47,14 +48,15 @@ app.Use(async (ctx, next) =>
     }
 });
 
-// Login, the reachability probe (the client calls it before logging in) and the admin route
+// Login, the reachability probe (the client calls it before logging in) and the admin routes
 // (own key) go without the session token; every other route needs it.
 app.Use(async (ctx, next) =>
 {
     string ruta = ctx.Request.Path.Value ?? string.Empty;
     bool libre = ruta.Equals("/api/v1/auth/login", StringComparison.OrdinalIgnoreCase)
         || ruta.Equals("/api/v1/hora", StringComparison.OrdinalIgnoreCase)
-        || (HttpMethods.IsPost(ctx.Request.Method) && ruta.Equals("/api/v1/resultados", StringComparison.OrdinalIgnoreCase));
+        || (HttpMethods.IsPost(ctx.Request.Method) && ruta.Equals("/api/v1/resultados", StringComparison.OrdinalIgnoreCase))
+        || ruta.Equals("/api/v1/admin/reloj", StringComparison.OrdinalIgnoreCase);
     if (!libre)
     {
         string auth = ctx.Request.Headers.Authorization.ToString();
@@ -64,6 +66,12 @@ app.Use(async (ctx, next) =>
 });
 
 static Sesion S(HttpContext c) => (Sesion)c.Items["sesion"];
+
+void Admin(HttpContext c)
+{
+    if (string.IsNullOrEmpty(claveAdmin) || c.Request.Headers[ApiHeaders.AdminKey].ToString() != claveAdmin)
+        throw new Fallo(401, ErrorCodes.Unauthorized, "Clave de administración inválida.");
+}
 
 static DateTime Dia(string texto, string nombre) =>
     DateTime.TryParseExact(texto, "yyyy-MM-dd", CultureInfo.InvariantCulture, DateTimeStyles.None, out var d) ? d
@@ -97,9 +105,16 @@ api.MapGet("/reportes/tickets", (HttpContext c, int divisaId, string desde, stri
 api.MapGet("/resultados", (string fecha, int? juegoId) => almacen.Resultados(Dia(fecha, "fecha"), juegoId));
 api.MapPost("/resultados", (HttpContext c, RegistrarResultadoRequest req) =>
 {
-    if (string.IsNullOrEmpty(claveAdmin) || c.Request.Headers[ApiHeaders.AdminKey].ToString() != claveAdmin)
-        throw new Fallo(401, ErrorCodes.Unauthorized, "Clave de administración inválida.");
+    Admin(c);
     return almacen.Registrar(req);
+});
+// Moves this stand-in's clock forward by the given minutes, so draws close and days pass.
+api.MapPost("/admin/reloj", (HttpContext c, int minutos) =>
+{
+    Admin(c);
+    if (minutos <= 0) throw new Fallo(400, ErrorCodes.ValidationError, "Los minutos deben ser mayores que cero.");
+    Almacen.Adelanto += TimeSpan.FromMinutes(minutos);
+    return new { serverTime = Almacen.Ahora };
 });
 
 app.Run();

@@ -672,6 +672,9 @@ namespace Apuesta.Taquilla.UI
             // The template and the rows already present are both raised to the minimum height;
             // taller rows stay as they are.
             g.RowTemplate.Height = Math.Max(g.RowTemplate.Height, EstiloModerno.S(28));
+            // Under Mono reading the template's Height creates its style, which every new row would
+            // then share (one row's colour would paint them all).
+            g.RowTemplate.DefaultCellStyle = null;
             foreach (DataGridViewRow row in g.Rows)
                 if (row.Height < EstiloModerno.S(28)) row.Height = EstiloModerno.S(28);
 

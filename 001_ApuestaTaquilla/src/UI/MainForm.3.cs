@@ -446,6 +446,12 @@ namespace Apuesta.Taquilla.UI
             {
                 DateTime ahora = ServerClock.Now;
                 ApiResult<List<ResultadoDto>> r = await ApiClient.Actual.ResultadosAsync(ahora.Date);
+                // Shortly after midnight the window also reaches the last results of the day before.
+                if (r.Ok && r.Data != null && ahora.AddMinutes(-minutos).Date < ahora.Date)
+                {
+                    ApiResult<List<ResultadoDto>> ayer = await ApiClient.Actual.ResultadosAsync(ahora.AddMinutes(-minutos).Date);
+                    if (ayer.Ok && ayer.Data != null) r.Data.AddRange(ayer.Data);
+                }
                 // The form may have closed during the await, so `IsDisposed` is checked before
                 // touching it.
                 if (!r.Ok || r.Data == null || IsDisposed) return;

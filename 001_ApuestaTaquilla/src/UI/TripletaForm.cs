@@ -200,7 +200,8 @@ namespace Apuesta.Taquilla.UI
                 Close();
                 return;
             }
-            if (lstJuegos.Items.Count == 1) txtFig1.Focus();
+            // A lone tripleta comes checked, so the cashier starts right at the numbers.
+            if (lstJuegos.Items.Count == 1) { lstJuegos.SetItemChecked(0, true); txtFig1.Focus(); }
             else lstJuegos.Focus();
         }
 
