@@ -33,16 +33,19 @@ namespace Apuesta.Taquilla.UI
         public static void Error(IWin32Window owner, string mensaje, string titulo = "Error")
         {
             MessageBox.Show(owner, mensaje, Titulo + " - " + titulo, MessageBoxButtons.OK, MessageBoxIcon.Error);
+            Reenfocar(owner);
         }
 
         public static void Aviso(IWin32Window owner, string mensaje, string titulo = "Atención")
         {
             MessageBox.Show(owner, mensaje, Titulo + " - " + titulo, MessageBoxButtons.OK, MessageBoxIcon.Warning);
+            Reenfocar(owner);
         }
 
         public static void Info(IWin32Window owner, string mensaje, string titulo = "Información")
         {
             MessageBox.Show(owner, mensaje, Titulo + " - " + titulo, MessageBoxButtons.OK, MessageBoxIcon.Information);
+            Reenfocar(owner);
         }
 
         /// <summary>
@@ -50,8 +53,16 @@ namespace Apuesta.Taquilla.UI
         /// </summary>
         public static bool Confirmar(IWin32Window owner, string mensaje, string titulo = "Confirmación")
         {
-            return MessageBox.Show(owner, mensaje, Titulo + " - " + titulo, MessageBoxButtons.YesNo, MessageBoxIcon.Question) == DialogResult.Yes;
+            bool si = MessageBox.Show(owner, mensaje, Titulo + " - " + titulo, MessageBoxButtons.YesNo, MessageBoxIcon.Question) == DialogResult.Yes;
+            Reenfocar(owner);
+            return si;
         }
+
+        /// <summary>
+        /// Under Mono a closed message box leaves its owner with no focused control, so typing and
+        /// the shortcut keys go nowhere until a click; the owner's active control gets it back.
+        /// </summary>
+        internal static void Reenfocar(IWin32Window owner) => (owner as ContainerControl)?.ActiveControl?.Focus();
 
         /// <summary>Muestra un <see cref="ApiResult{T}"/> fallido con el ícono adecuado (omite sesión vencida / bloqueo, manejados aparte).</summary>
         public static void ErrorApi<T>(IWin32Window owner, ApiResult<T> r, string accion = null)

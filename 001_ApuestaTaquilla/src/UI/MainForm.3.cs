@@ -120,6 +120,7 @@ namespace Apuesta.Taquilla.UI
             // The dialog is told how many rows are selected and which currency symbol to show;
             // `null` means it was cancelled and nothing changes.
             decimal? monto = MontoDialog.Pedir(this, lvJugadas.SelectedItems.Count, _divisa.Simbolo);
+            Ui.Reenfocar(this);
             if (monto == null) return;
             // Igual que al vender: el mismo monto se ajusta al máximo y al mínimo del juego.
             var avisos = new List<string>();

@@ -276,6 +276,9 @@ namespace Apuesta.Taquilla.UI
             Ui.TooltipSimple(btnBuscar, "Buscar animalito (F3)", "Si no sabe el número, búsquelo por el nombre del animalito");
             txtNumero.CharacterCasing = CharacterCasing.Upper;
             txtNumero.KeyPress += txtNumero_KeyPress;
+            // Under Mono a click on the list after a dialog can leave the focus on its inner item
+            // control, where neither Supr nor the shortcut keys reach the form.
+            lvJugadas.MouseDown += (o, a) => lvJugadas.Focus();
             Ui.SoloMonto(txtMonto);
             lblTicket.Visible = false; lblTicketTitulo.Visible = false;
             lblCintillo.Left = 0;
