@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Net.Http;
-using System.Reflection;
 using System.Text;
 using System.Threading;
 using System.Windows.Forms;
@@ -101,8 +100,6 @@ namespace Apuesta.Taquilla.Tests
                 form.Show();
             }
 
-            private static IEnumerable<Control> Todos(Control c) => c.Controls.Cast<Control>().SelectMany(h => Todos(h).Prepend(h));
-
             private void Responder(Form d)
             {
                 if (d is SerialDialog)
@@ -112,7 +109,7 @@ namespace Apuesta.Taquilla.Tests
                 }
                 else if (d is ElegirTicketDialog)
                 {
-                    var lista = Todos(d).OfType<ListView>().Single();
+                    var lista = Pantallas.Controles(d).OfType<ListView>().Single();
                     Elegibles = lista.Items.Count;
                     foreach (ListViewItem i in lista.Items) i.Selected = ((TicketDto)i.Tag).Fecha.Date == Dia.Date;
                     d.AcceptButton.PerformClick();
@@ -136,14 +133,7 @@ namespace Apuesta.Taquilla.Tests
                 Esperar(hasta);
             }
 
-            public void Esperar(Func<bool> listo)
-            {
-                for (DateTime fin = DateTime.Now.AddSeconds(30); !listo(); Thread.Sleep(10))
-                {
-                    Assert.True(DateTime.Now < fin, "La pantalla no llegó al estado esperado. Avisos: " + string.Join(" | ", Avisos));
-                    Application.DoEvents();
-                }
-            }
+            public void Esperar(Func<bool> listo) => Assert.True(Pantallas.Bombear(listo, 30000), "La pantalla no llegó al estado esperado. Avisos: " + string.Join(" | ", Avisos));
 
             public string Detalle => Ver<Label>("lblEstado").Text;
 
@@ -351,8 +341,7 @@ namespace Apuesta.Taquilla.Tests
             Sortear((once, "31"), (doce, "32"));
             using (var p = new Pantalla(new MainForm(_srv.Catalogo())))
             {
-                FieldInfo resultados = typeof(MainForm).GetField("_textoResultados", BindingFlags.NonPublic | BindingFlags.Instance);
-                Func<string> texto = () => (string)resultados.GetValue(p.Form) ?? string.Empty;
+                Func<string> texto = () => Pantallas.Campo<string>(p.Form, "_textoResultados") ?? string.Empty;
                 p.Esperar(() => texto().StartsWith("★ RESULTADOS: ANIMALITOS CENTRO 12:00 AM 32 ARDILLA"));
                 Assert.Contains("ANIMALITOS CENTRO 11:00 PM 31 LAPA", texto());
             }

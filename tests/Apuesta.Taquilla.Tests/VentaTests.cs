@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Forms;
@@ -11,6 +10,7 @@ using Apuesta.Taquilla.Domain;
 using Apuesta.Taquilla.Infrastructure;
 using Apuesta.Taquilla.UI;
 using Xunit;
+using static Apuesta.Taquilla.Tests.Pantallas;
 
 namespace Apuesta.Taquilla.Tests
 {
@@ -23,7 +23,6 @@ namespace Apuesta.Taquilla.Tests
     [Collection("Servidor")]
     public sealed class VentaTests : IDisposable
     {
-        private const BindingFlags Privado = BindingFlags.Instance | BindingFlags.NonPublic;
         private readonly ServidorFixture _srv;
         private readonly LocalSettings _cfg = LocalSettings.Actual;
         private readonly (bool, bool, bool) _antes;
@@ -455,12 +454,6 @@ namespace Apuesta.Taquilla.Tests
             });
         }
 
-        private static void Bombear(Func<bool> listo, int ms)
-        {
-            var hasta = DateTime.UtcNow.AddMilliseconds(ms);
-            while (!listo() && DateTime.UtcNow < hasta) { Application.DoEvents(); Thread.Sleep(5); }
-        }
-
         private static async Task Esperar(Func<bool> listo)
         {
             var hasta = DateTime.UtcNow.AddSeconds(20);
@@ -499,8 +492,8 @@ namespace Apuesta.Taquilla.Tests
         {
             var seg = Campo<Control>(f, nombre);
             seg.Refresh();
-            var zona = ((List<System.Drawing.Rectangle>)seg.GetType().GetField("_zonas", Privado).GetValue(seg))[i];
-            seg.GetType().GetMethod("OnMouseClick", Privado).Invoke(seg, new object[] { new MouseEventArgs(MouseButtons.Left, 1, zona.X + 2, zona.Y + 2, 0) });
+            var zona = Campo<List<System.Drawing.Rectangle>>(seg, "_zonas")[i];
+            Llamar(seg, "OnMouseClick", new MouseEventArgs(MouseButtons.Left, 1, zona.X + 2, zona.Y + 2, 0));
             await Task.Delay(50);
         }
 
@@ -518,11 +511,5 @@ namespace Apuesta.Taquilla.Tests
             await Segmento(f, moderno ? "segTiposM" : "segTiposR", items.ToList().IndexOf(pestana));
             Assert.Equal(pestana, Campo<string>(f, "_pestana"));
         }
-
-        private static IEnumerable<Control> Controles(Control c) => c.Controls.Cast<Control>().SelectMany(x => new[] { x }.Concat(Controles(x)));
-
-        private static T Campo<T>(object o, string nombre) => (T)o.GetType().GetField(nombre, Privado).GetValue(o);
-
-        private static object Llamar(object o, string metodo, params object[] args) => o.GetType().GetMethod(metodo, Privado).Invoke(o, args);
     }
 }
