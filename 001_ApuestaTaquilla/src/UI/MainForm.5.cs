@@ -224,13 +224,8 @@ namespace Apuesta.Taquilla.UI
         private void ModernoRefrescar()
         {
             if (!ModernoListo || _cat == null) return;
-            int idx = _divisa == null ? -1 : _cat.Divisas.FindIndex(d => d.Id == _divisa.Id);
-            segDivisasM.Poner(_cat.Divisas.Select(d => d.Codigo), idx);
-            var lista = _divisa == null ? new List<string>() : _cat.Pestanas(_divisa.Id);
-            // As in RenovadoRefrescar, the types strip shows only with more than one tab and a
-            // current tab; AcomodarCentroTopM reads _hayPestanasM to show or hide it.
-            _hayPestanasM = lista.Count > 1 && _pestana != null;
-            segTiposM.Poner(_hayPestanasM ? lista : new List<string>(), _hayPestanasM ? lista.IndexOf(_pestana) : -1);
+            // AcomodarCentroTopM reads _hayPestanasM to show or hide the types strip.
+            _hayPestanasM = PonerSelectores(segDivisasM, segTiposM);
             _dolarM = _divisa == null ? (bool?)null : _divisa.Codigo == "USD";
             RefrescarListaSorteosM();
             int n = lstSeleccionados.Items.Count;
@@ -311,10 +306,13 @@ namespace Apuesta.Taquilla.UI
             txtNumero.Focus();
         }
 
-        private void ElegirPestanaM(int i)
+        private void ElegirPestanaM(int i) => ElegirPestana(segTiposM, i);
+
+        /// <summary>Cambia a la pestaña elegida en un selector de tipos (moderno o renovado).</summary>
+        private void ElegirPestana(Segmentado tipos, int i)
         {
-            if (_vendiendo || i < 0 || i >= segTiposM.Items.Count) return;
-            string tipo = segTiposM.Items[i];
+            if (_vendiendo || i < 0 || i >= tipos.Items.Count) return;
+            string tipo = tipos.Items[i];
             // Choosing the current type again does nothing.
             if (tipo == _pestana) return;
             // The tab is synchronized under the same flag as for currencies. _pestana is set

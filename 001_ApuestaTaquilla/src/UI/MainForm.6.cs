@@ -48,13 +48,8 @@ namespace Apuesta.Taquilla.UI
         private void RenovadoRefrescar()
         {
             if (!_renovado || _cat == null) return;
-            int idx = _divisa == null ? -1 : _cat.Divisas.FindIndex(d => d.Id == _divisa.Id);
-            segDivisasR.Poner(_cat.Divisas.Select(d => d.Codigo), idx);
-            var lista = _divisa == null ? new List<string>() : _cat.Pestanas(_divisa.Id);
-            // The type selector shows only with more than one tab and a current tab. With a single
-            // tab it gets an empty list and is hidden together with its spacer.
-            bool mostrar = lista.Count > 1 && _pestana != null;
-            segTiposR.Poner(mostrar ? lista : new List<string>(), mostrar ? lista.IndexOf(_pestana) : -1);
+            // With a single tab the type selector is hidden together with its spacer.
+            bool mostrar = PonerSelectores(segDivisasR, segTiposR);
             if (segTiposR.Visible != mostrar) segTiposR.Visible = pnlEspacioTiposR.Visible = mostrar;
             // El botón de tripletas sólo aparece cuando hay tripletas a la venta.
             bool hayTrip = _cat.HayTripletas;
@@ -64,6 +59,21 @@ namespace Apuesta.Taquilla.UI
             // only when it differs by more than half a pixel, so an unchanged refresh leaves the
             // layout alone.
             if (Math.Abs(tlpCentro.RowStyles[4].Height - altoTrip) > 0.5f) tlpCentro.RowStyles[4].Height = altoTrip;
+        }
+
+        /// <summary>
+        /// Fills a currency selector and a type selector for the current currency and tab. The
+        /// type selector shows only with more than one tab and a current tab; otherwise it gets an
+        /// empty list. Returns whether it shows.
+        /// </summary>
+        private bool PonerSelectores(Segmentado divisas, Segmentado tipos)
+        {
+            int idx = _divisa == null ? -1 : _cat.Divisas.FindIndex(d => d.Id == _divisa.Id);
+            divisas.Poner(_cat.Divisas.Select(d => d.Codigo), idx);
+            var lista = _divisa == null ? new List<string>() : _cat.Pestanas(_divisa.Id);
+            bool mostrar = lista.Count > 1 && _pestana != null;
+            tipos.Poner(mostrar ? lista : new List<string>(), mostrar ? lista.IndexOf(_pestana) : -1);
+            return mostrar;
         }
 
         /// <summary>Recolorea de blanco a verde dólar (o de vuelta) todos los paneles que reaccionan a la divisa.</summary>
@@ -135,14 +145,7 @@ namespace Apuesta.Taquilla.UI
             // Starts hidden: before the form is shown Visible reads false, and RenovadoRefrescar
             // only writes it when it differs.
             segTiposR = new Segmentado { Dock = DockStyle.Top, Height = EstiloModerno.S(34), ColorDe = i => Rn.Marino, Visible = false };
-            segTiposR.Elegido += i =>
-            {
-                if (_vendiendo || i < 0 || i >= segTiposR.Items.Count || segTiposR.Items[i] == _pestana) return;
-                // ActualizarPestanas, inside RefrescarSorteos, brings tabTipos in step with _pestana.
-                _pestana = segTiposR.Items[i];
-                RefrescarSorteos();
-                txtNumero.Focus();
-            };
+            segTiposR.Elegido += i => ElegirPestana(segTiposR, i);
             pnlEspacioTiposR = new Panel { Dock = DockStyle.Top, Height = EstiloModerno.S(6), Visible = false };
             // Docking starts from the last child added: currency on top, then the spacer and the types.
             pnlSorteos.Controls.AddRange(new Control[] { segTiposR, pnlEspacioTiposR, segDivisasR });
