@@ -48,8 +48,9 @@ app.Use(async (ctx, next) =>
     }
 });
 
-// Login, the reachability probe (the client calls it before logging in) and the admin routes
-// (own key) go without the session token; every other route needs it.
+// Login, the reachability probe /hora (ApiClient.ServidorDisponibleAsync sends no token; the tests
+// wait on it while the server starts) and the admin routes (own key) go without the session token;
+// every other route needs it.
 app.Use(async (ctx, next) =>
 {
     string ruta = ctx.Request.Path.Value ?? string.Empty;

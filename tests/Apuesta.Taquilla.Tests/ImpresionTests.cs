@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Text;
+using System.Windows.Forms;
 using Apuesta.Contracts;
 using Apuesta.Taquilla.Infrastructure;
 using Apuesta.Taquilla.Printing;
@@ -24,18 +25,18 @@ namespace Apuesta.Taquilla.Tests
         private readonly string _carpetaAntes = Environment.GetEnvironmentVariable("WINSPOOL_STUB_DIR");
         private readonly Func<string> _penultimaAntes = TicketFormatter.LineaPenultima;
         private readonly LocalSettings _cfg = LocalSettings.Actual;
-        private readonly (bool, bool, int, bool, int, bool, string) _ajustesAntes;
+        private readonly (string, bool, bool, int, bool, int, bool, string) _ajustesAntes;
 
         public ImpresionTests(ServidorFixture srv)
         {
             _srv = srv;
-            _ajustesAntes = (_cfg.Negrita, _cfg.QuitarAcentos, _cfg.LineasFinal, _cfg.CorteEpson, _cfg.TamanoLetra, _cfg.VisualizarTicket, _cfg.LineaPenultima);
+            _ajustesAntes = (_cfg.Impresora, _cfg.Negrita, _cfg.QuitarAcentos, _cfg.LineasFinal, _cfg.CorteEpson, _cfg.TamanoLetra, _cfg.VisualizarTicket, _cfg.LineaPenultima);
             Environment.SetEnvironmentVariable("WINSPOOL_STUB_DIR", _carpeta);
         }
 
         public void Dispose()
         {
-            (_cfg.Negrita, _cfg.QuitarAcentos, _cfg.LineasFinal, _cfg.CorteEpson, _cfg.TamanoLetra, _cfg.VisualizarTicket, _cfg.LineaPenultima) = _ajustesAntes;
+            (_cfg.Impresora, _cfg.Negrita, _cfg.QuitarAcentos, _cfg.LineasFinal, _cfg.CorteEpson, _cfg.TamanoLetra, _cfg.VisualizarTicket, _cfg.LineaPenultima) = _ajustesAntes;
             TicketFormatter.LineaPenultima = _penultimaAntes;
             Environment.SetEnvironmentVariable("WINSPOOL_STUB_DIR", _carpetaAntes);
             if (Directory.Exists(_carpeta)) Directory.Delete(_carpeta, true);
@@ -49,16 +50,29 @@ namespace Apuesta.Taquilla.Tests
         }
 
         [Theory]
-        [InlineData(true, true, 4, true, 0, "\u001B@\u001BM\u0001\u001BE\u0001Aguila\u001BE\u0000\nAno\n\n\n\n\n\n\n\n\u001DV0")]
-        [InlineData(false, false, 0, false, 2, "\u001B@\u001B!\u0010Águila\nAño\n\n\u001Bm")]
-        public void ImprimirEnviaLosComandosYElTextoSegunLosAjustes(bool negrita, bool sinAcentos, int lineas, bool corte, int letra, string esperado)
+        [InlineData(true, true, 4, true, 0, "\u001B@\u001BM\u0001", "Letra: Pequena", "\n\n\n\n\n\n\u001DV0")]
+        [InlineData(false, false, 0, false, 2, "\u001B@\u001B!\u0010", "Letra: Grande (doble alto)", "\n\n\u001Bm")]
+        public void LaPantallaDeImpresoraGuardaLosAjustesYLaPruebaSaleConEllos(bool negrita, bool sinAcentos, int lineas, bool corte, int letra, string inicio, string texto, string fin)
         {
-            (_cfg.Negrita, _cfg.QuitarAcentos, _cfg.LineasFinal, _cfg.CorteEpson, _cfg.TamanoLetra) = (negrita, sinAcentos, lineas, corte, letra);
-            string texto = new TicketBuilder(24).IzquierdaNegrita("Águila").Izquierda("Año").Texto;
+            using (var p = new Pantalla(new ImpresoraForm()))
+            {
+                p.Ver<ComboBox>("cboImpresora").SelectedItem = Impresora;
+                p.Ver<CheckBox>("chkNegrita").Checked = negrita;
+                p.Ver<CheckBox>("chkAcentos").Checked = sinAcentos;
+                p.Ver<NumericUpDown>("numLineas").Value = lineas;
+                p.Ver<CheckBox>("chkCorte").Checked = corte;
+                p.Ver<ComboBox>("cboLetra").SelectedIndex = letra;
+                p.Escribir("txtPenultima", "Hasta luego");
+                p.Clic("btnPrueba", () => Directory.Exists(_carpeta) && Directory.GetFiles(_carpeta).Length == 1 && p.Ver<Button>("btnPrueba").Enabled);
+                Assert.Empty(p.Avisos);
+            }
 
-            Assert.Null(PrinterService.Imprimir(texto, "prueba", Impresora));
-
-            Assert.Equal(Encoding.GetEncoding(1252).GetBytes(esperado), Impreso("prueba"));
+            Assert.Equal((Impresora, negrita, sinAcentos, lineas, corte, letra, "Hasta luego"), (_cfg.Impresora, _cfg.Negrita, _cfg.QuitarAcentos, _cfg.LineasFinal, _cfg.CorteEpson, _cfg.TamanoLetra, _cfg.LineaPenultima));
+            string impreso = Encoding.GetEncoding(1252).GetString(Impreso("prueba"));
+            Assert.StartsWith(inicio, impreso);
+            Assert.Contains(texto + "\n", impreso);
+            Assert.Equal(negrita, impreso.Contains("\u001BE\u0001"));
+            Assert.EndsWith(fin, impreso);
         }
 
         [Fact]

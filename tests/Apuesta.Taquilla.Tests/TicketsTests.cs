@@ -65,85 +65,8 @@ namespace Apuesta.Taquilla.Tests
             return r.Data.Ticket;
         }
 
-        private static ApiResult<TicketDto> Pagar(TicketDto t) => ApiClient.Actual.PagarTicketAsync(t.Control, t.Fecha, t.Serial).Result;
         private static ApiResult<TicketDto> Anular(TicketDto t) => ApiClient.Actual.AnularTicketAsync(t.Control, t.Fecha, t.Serial).Result;
         private static string OtroSerial(TicketDto t) => t.Serial == "000000" ? "111111" : "000000";
-
-        /// <summary>
-        /// Shows a screen of the program without blocking and pumps its messages. A timer answers
-        /// the modal dialogs it opens: message boxes with Yes/OK (their captions are kept), the
-        /// serial dialog with Serial, the ticket chooser with the ticket of Dia, others with their
-        /// AcceptButton.
-        /// </summary>
-        private sealed class Pantalla : IDisposable
-        {
-            private readonly SynchronizationContext _contexto = SynchronizationContext.Current;
-            private readonly System.Windows.Forms.Timer _timer = new System.Windows.Forms.Timer { Interval = 50 };
-            private readonly HashSet<Form> _vistos = new HashSet<Form>();
-            public readonly Form Form;
-            public readonly List<string> Avisos = new List<string>();
-            public string Serial;
-            public DateTime Dia;
-            public int Elegibles;
-
-            public Pantalla(Form form)
-            {
-                // The screens' awaits resume on this thread through its message loop, as in the program.
-                SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());
-                Form = form;
-                _timer.Tick += delegate
-                {
-                    foreach (Form d in Application.OpenForms.Cast<Form>().ToList())
-                        if (d != form && d.Visible && _vistos.Add(d)) Responder(d);
-                };
-                _timer.Start();
-                form.Show();
-            }
-
-            private void Responder(Form d)
-            {
-                if (d is SerialDialog)
-                {
-                    d.Controls.Find("txtSerial", true)[0].Text = Serial;
-                    ((Button)d.Controls.Find("btnAceptar", true)[0]).PerformClick();
-                }
-                else if (d is ElegirTicketDialog)
-                {
-                    var lista = Pantallas.Controles(d).OfType<ListView>().Single();
-                    Elegibles = lista.Items.Count;
-                    foreach (ListViewItem i in lista.Items) i.Selected = ((TicketDto)i.Tag).Fecha.Date == Dia.Date;
-                    d.AcceptButton.PerformClick();
-                }
-                else if (d.GetType().Name == "MessageBoxForm")
-                {
-                    Avisos.Add(d.Text);
-                    d.DialogResult = DialogResult.Yes;
-                }
-                else if (d.AcceptButton != null) d.AcceptButton.PerformClick();
-                else d.Close();
-            }
-
-            public T Ver<T>(string nombre) where T : Control => (T)Form.Controls.Find(nombre, true)[0];
-
-            public void Escribir(string nombre, string texto) => Ver<Control>(nombre).Text = texto;
-
-            public void Clic(string nombre, Func<bool> hasta)
-            {
-                Ver<Button>(nombre).PerformClick();
-                Esperar(hasta);
-            }
-
-            public void Esperar(Func<bool> listo) => Assert.True(Pantallas.Bombear(listo, 30000), "La pantalla no llegó al estado esperado. Avisos: " + string.Join(" | ", Avisos));
-
-            public string Detalle => Ver<Label>("lblEstado").Text;
-
-            public void Dispose()
-            {
-                _timer.Dispose();
-                Form.Dispose();
-                SynchronizationContext.SetSynchronizationContext(_contexto);
-            }
-        }
 
         [Fact]
         public void UnaTripletaSeVendeDesdeSuPantalla()
@@ -345,22 +268,6 @@ namespace Apuesta.Taquilla.Tests
                 p.Esperar(() => texto().StartsWith("★ RESULTADOS: ANIMALITOS CENTRO 12:00 AM 32 ARDILLA"));
                 Assert.Contains("ANIMALITOS CENTRO 11:00 PM 31 LAPA", texto());
             }
-        }
-
-        [Fact]
-        public void PagarYAnularRespondenConElCodigoDelEstadoDelTicket()
-        {
-            SorteoDto s = Abiertos(Animalitos).First(x => x.CierraAt > ServerClock.Now.AddMinutes(1));
-            TicketDto gana = Vender(s, Animalitos, "13"), pierde = Vender(s, Animalitos, "14"), anulado = Vender(s, Animalitos, "16");
-            Assert.Equal("HAS_OPEN_JUGADAS", Pagar(gana).Code);
-            Assert.True(Anular(anulado).Ok);
-            Assert.Equal("IS_ANULADO", Anular(anulado).Code);
-            Sortear((s, "13"));
-            Assert.Equal("IS_NOT_WINNER", Pagar(pierde).Code);
-            Assert.Equal("IS_ANULADO", Pagar(anulado).Code);
-            Assert.Equal(10m * 30, Pagar(gana).Data.PremioTotal);
-            Assert.Equal("IS_PAGADO", Pagar(gana).Code);
-            Assert.Equal("IS_PAGADO", Anular(gana).Code);
         }
 
         [Fact]

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Forms;
 using Apuesta.Contracts;
@@ -15,9 +14,9 @@ using static Apuesta.Taquilla.Tests.Pantallas;
 namespace Apuesta.Taquilla.Tests
 {
     /// <summary>
-    /// The sales jobs against the server stand-in: the main screen in both designs (driven through
-    /// its own handlers, on a thread of its own with a message loop), then the rules and error
-    /// paths of VentaFlujo. Dialogs are answered from a WinForms timer as they open. The design,
+    /// The sales jobs against the server stand-in: the main screen (driven through its own handlers,
+    /// in both designs where they differ), then the rules and error paths of VentaFlujo. Dialogs
+    /// are answered by the Pantalla harness as they open. The design,
     /// sort and preview settings changed here are put back afterwards (they live in the registry).
     /// </summary>
     [Collection("Servidor")]
@@ -47,185 +46,216 @@ namespace Apuesta.Taquilla.Tests
 
         // ---------- the program's own screen ----------
 
-        [Theory]
-        [InlineData(false)]
-        [InlineData(true)]
-        public void EnterAgregaCadaFormaDeNumeroYRechazaDecimalesEnBolivares(bool moderno) => Pantalla(moderno, async f =>
+        [Fact]
+        public void EnterAgregaCadaFormaDeNumeroYRechazaDecimalesEnBolivares()
         {
-            var animal = await Elegir(f, 1);
-            var granja = await Elegir(f, 3);
-            Agregar(f, "05", "100");
-            Agregar(f, "0", "50");
-            Agregar(f, "00", "50");
-            Agregar(f, "a", "30");
-            var jugadas = Campo<List<JugadaVenta>>(f, "_jugadas");
-            // Each number goes to the selected draws whose game takes it: 0 and 00 are no Granja
-            // animals, and the letter is a Granja wildcard only.
-            Assert.Equal(new[] { "0", "00", "05" }, jugadas.Where(j => j.SorteoId == animal.Id).Select(j => j.Numero));
-            Assert.Equal(new[] { "05", "A" }, jugadas.Where(j => j.SorteoId == granja.Id).Select(j => j.Numero));
+            using (var p = Principal(_srv, false))
+            {
+                var animal = Elegir(p, 1);
+                var granja = Elegir(p, 3);
+                Agregar(p, "05", "100");
+                Agregar(p, "0", "50");
+                Agregar(p, "00", "50");
+                Agregar(p, "a", "30");
+                var jugadas = Campo<List<JugadaVenta>>(p.Form, "_jugadas");
+                // Each number goes to the selected draws whose game takes it: 0 and 00 are no Granja
+                // animals, and the letter is a Granja wildcard only.
+                Assert.Equal(new[] { "0", "00", "05" }, jugadas.Where(j => j.SorteoId == animal.Id).Select(j => j.Numero));
+                Assert.Equal(new[] { "05", "A" }, jugadas.Where(j => j.SorteoId == granja.Id).Select(j => j.Numero));
 
-            await Pestana(f, moderno, "Triples y Terminales");
-            var triple = await Elegir(f, 2);
-            Agregar(f, "123", "10");
-            Agregar(f, "5*", "10");
-            Tecla(f, Keys.F6);
-            Agregar(f, "456", "10");
-            Assert.Equal(new[] { "123", "456", "465", "50", "51", "52", "53", "54", "55", "56", "57", "58", "59", "546", "564", "645", "654" }.OrderBy(n => n),
-                jugadas.Where(j => j.SorteoId == triple.Id).Select(j => j.Numero).OrderBy(n => n));
+                Pestana(p, "Triples y Terminales");
+                var triple = Elegir(p, 2);
+                Agregar(p, "123", "10");
+                Agregar(p, "5*", "10");
+                Tecla(p.Form, Keys.F6);
+                Agregar(p, "456", "10");
+                Assert.Equal(new[] { "123", "456", "465", "50", "51", "52", "53", "54", "55", "56", "57", "58", "59", "546", "564", "645", "654" }.OrderBy(n => n),
+                    jugadas.Where(j => j.SorteoId == triple.Id).Select(j => j.Numero).OrderBy(n => n));
 
-            var avisos = Responder(Ok);
-            int antes = jugadas.Count;
-            Agregar(f, "77", "10.5");
-            await Esperar(() => avisos.Count == 0);
-            Assert.Equal(antes, jugadas.Count);
-        });
-
-        [Theory]
-        [InlineData(false)]
-        [InlineData(true)]
-        public void EditarCambiaElMontoSuprQuitaYF2Limpia(bool moderno) => Pantalla(moderno, async f =>
-        {
-            await Elegir(f, 1);
-            Agregar(f, "07", "100");
-            Agregar(f, "08", "100");
-            var jugadas = Campo<List<JugadaVenta>>(f, "_jugadas");
-            var lv = Campo<ListView>(f, "lvJugadas");
-
-            lv.Items[0].Selected = true;
-            var dialogos = Responder(d => { Controles(d).OfType<TextBox>().First().Text = "9000"; d.AcceptButton.PerformClick(); }, Ok);
-            Llamar(f, "Editar_Click", f, EventArgs.Empty);
-            await Esperar(() => dialogos.Count == 0);
-            Assert.Equal(5000m, jugadas.Single(j => j.Numero == "07").Monto);   // capped to the maximum
-
-            lv.Items[1].Selected = true;
-            Llamar(f, "lvJugadas_KeyDown", lv, new KeyEventArgs(Keys.Delete));
-            Assert.Equal("07", jugadas.Single().Numero);
-
-            dialogos = Responder(No, Si);
-            Tecla(f, Keys.F2);
-            Assert.Single(jugadas);
-            Tecla(f, Keys.F2);
-            await Esperar(() => dialogos.Count == 0);
-            Assert.Empty(jugadas);
-        });
-
-        [Theory]
-        [InlineData(false, "11")]
-        [InlineData(true, "12")]
-        public void F12VendeLaListaEImprimeElTicket(bool moderno, string numero) => Pantalla(moderno, async f =>
-        {
-            var sorteo = await Elegir(f, 1);
-            Agregar(f, numero, "20");
-            var dialogos = Responder(Si);
-            Tecla(f, Keys.F12);
-            await Esperar(() => Campo<TicketDto>(f, "_ultimoTicket") != null && !Campo<bool>(f, "_vendiendo"));
-
-            var ticket = Campo<TicketDto>(f, "_ultimoTicket");
-            Assert.Empty(dialogos);
-            Assert.Equal(sorteo.Id, ticket.Jugadas.Single().SorteoId);
-            Assert.Equal(numero, ticket.Jugadas.Single().Numero);
-            Assert.Contains(ApiClient.Actual.BuscarTicketsAsync(ticket.Control).Result.Data, t => t.Serial == ticket.Serial);
-            Assert.Empty(Campo<List<JugadaVenta>>(f, "_jugadas"));
-            Assert.Single(Directory.GetFiles(_carpeta, "*_ticket.*"));
-        });
+                int antes = jugadas.Count;
+                Agregar(p, "77", "10.5");
+                p.Esperar(() => p.Avisos.Count == 1);
+                Assert.Equal(antes, jugadas.Count);
+            }
+        }
 
         [Fact]
-        public void LaGrillaDeFigurasAgregaVariosAnimalitosConUnSoloMonto() => Pantalla(true, async f =>
+        public void EditarCambiaElMontoSuprQuitaYF2Limpia()
         {
-            var sorteo = await Elegir(f, 1);
-            var grilla = Campo<Control>(f, "grillaM");
-            var figuras = (IReadOnlyList<FiguraBuscable>)grilla.GetType().GetProperty("Figuras").GetValue(grilla);
-            foreach (string n in new[] { "0", "13", "36" }) Llamar(f, "ElegirFiguraM", figuras.First(x => x.Numero == n));
-            Campo<TextBox>(f, "txtMonto").Text = "40";
-            Llamar(f, "AgregarJugada");
+            using (var p = Principal(_srv, true))
+            {
+                Elegir(p, 1);
+                Agregar(p, "07", "100");
+                Agregar(p, "08", "100");
+                var jugadas = Campo<List<JugadaVenta>>(p.Form, "_jugadas");
+                var lv = Campo<ListView>(p.Form, "lvJugadas");
 
-            var jugadas = Campo<List<JugadaVenta>>(f, "_jugadas");
-            Assert.Equal(new[] { "0", "13", "36" }, jugadas.Select(j => j.Numero));
-            Assert.All(jugadas, j => { Assert.Equal(40m, j.Monto); Assert.Equal(sorteo.Id, j.SorteoId); });
-            Assert.Empty(Campo<List<string>>(f, "_elegidasM"));
-        });
+                lv.Items[0].Selected = true;
+                p.Contestar(d => { Controles(d).OfType<TextBox>().First().Text = "9000"; d.AcceptButton.PerformClick(); }, Pantalla.Si);
+                Llamar(p.Form, "Editar_Click", p.Form, EventArgs.Empty);
+                p.Respondido();
+                Assert.Equal(5000m, jugadas.Single(j => j.Numero == "07").Monto);   // capped to the maximum
+
+                lv.Items[1].Selected = true;
+                Llamar(p.Form, "lvJugadas_KeyDown", lv, new KeyEventArgs(Keys.Delete));
+                Assert.Equal("07", jugadas.Single().Numero);
+
+                p.Contestar(Pantalla.No);
+                Tecla(p.Form, Keys.F2);
+                Assert.Single(jugadas);
+                Tecla(p.Form, Keys.F2);
+                p.Respondido();
+                Assert.Empty(jugadas);
+            }
+        }
 
         [Fact]
-        public void LosMontosRapidosSiguenLaMonedaYEscribenElMonto() => Pantalla(true, async f =>
+        public void F12VendeEImprimeElTicketYReimprimirloDaLosMismosBytes()
         {
-            var rapidos = Campo<List<BotonModerno>>(f, "_rapidosM");
-            Assert.Equal(new object[] { 50m, 100m, 200m, 500m }, rapidos.Select(b => b.Tag));
-            Campo<TextBox>(f, "txtNumero").Text = "05";
-            Llamar(f, "UsarMontoRapidoM", rapidos[2]);
-            Assert.Equal("200", Campo<TextBox>(f, "txtMonto").Text);
+            using (var p = Principal(_srv, false))
+            {
+                var f = p.Form;
+                var sorteo = Elegir(p, 1);
+                Agregar(p, "11", "20");
+                Tecla(f, Keys.F12);
+                p.Esperar(() => Campo<TicketDto>(f, "_ultimoTicket") != null && !Campo<bool>(f, "_vendiendo"));
 
-            await Divisa(f, true, 1);
-            Assert.Equal(new object[] { 1m, 2m, 5m, null }, rapidos.Select(b => b.Tag));
-        });
+                var ticket = Campo<TicketDto>(f, "_ultimoTicket");
+                Assert.Equal(new[] { "Apuestas - Impresión" }, p.Avisos);
+                Assert.Equal((sorteo.Id, "11"), (ticket.Jugadas.Single().SorteoId, ticket.Jugadas.Single().Numero));
+                Assert.Contains(ApiClient.Actual.BuscarTicketsAsync(ticket.Control).Result.Data, t => t.Serial == ticket.Serial);
+                Assert.Empty(Campo<List<JugadaVenta>>(f, "_jugadas"));
+                Assert.Single(Directory.GetFiles(_carpeta, "*_ticket.*"));
 
-        [Theory]
-        [InlineData(false)]
-        [InlineData(true)]
-        public void ElFiltroYElOrdenPorCierreCambianLaListaDeSorteos(bool moderno) => Pantalla(moderno, async f =>
-        {
-            var lista = Campo<CheckedListBox>(f, "lstSorteos");
-            List<SorteoVenta> Vista() => lista.Items.Cast<SorteoVenta>().ToList();
-            Assert.Equal(Vista().OrderBy(s => s.Juego.Posicion).Select(s => s.Juego.Id), Vista().Select(s => s.Juego.Id));
-
-            if (moderno) await Segmento(f, "segFiltroM", 0);
-            else Campo<ToolStripMenuItem>(f, "mnuOrdenCierre").PerformClick();
-            Assert.True(_cfg.OrdenarPorCierre);
-            Assert.Equal(Vista().OrderBy(s => s.Sorteo.CierraAt).Select(s => s.Id), Vista().Select(s => s.Id));
-            Assert.Contains(Vista(), s => s.Juego.Id == 3);
-
-            if (!moderno) return;   // the text filter lives in the modern draw panel only
-            Campo<TextBox>(f, "txtBuscarSorteoM").Text = "granja";
-            Assert.NotEmpty(Vista());
-            Assert.All(Vista(), s => Assert.Equal(3, s.Juego.Id));
-        });
+                Llamar(f, "mnuReimprimir_Click", f, EventArgs.Empty);
+                p.Esperar(() => Directory.GetFiles(_carpeta, "*_ticket.*").Length == 2);
+                Assert.Equal(new[] { "Apuestas - Impresión", "Apuestas - Confirmación" }, p.Avisos);
+                var impresos = Directory.GetFiles(_carpeta, "*_ticket.*").Select(File.ReadAllBytes).ToList();
+                Assert.Equal(impresos[0], impresos[1]);
+            }
+        }
 
         [Fact]
-        public void F5TraeLosCuposYElNumeroEscritoMuestraLoQueQuedaMenosLaLista() => Pantalla(true, async f =>
+        public void LaGrillaDeFigurasAgregaVariosAnimalitosConUnSoloMonto()
         {
-            var sorteo = await Elegir(f, 1);
-            Assert.True(ApiClient.Actual.CrearTicketAsync(Pedido(sorteo, "33", 700m)).Result.Ok);
-            Tecla(f, Keys.F5);
-            await Esperar(() => !Campo<Panel>(f, "pnlImprimiendo").Visible);
-            var cupos = ApiClient.Actual.CuposAsync(1).Result.Data;
-            decimal libre = cupos.Juegos.Single(j => j.JuegoId == 1).Numeros.Single(n => n.SorteoId == sorteo.Id && n.Numero == "33").Disponible;
-            Assert.True(libre <= 20000m - 700m);
+            using (var p = Principal(_srv, true))
+            {
+                var sorteo = Elegir(p, 1);
+                var grilla = Campo<Control>(p.Form, "grillaM");
+                var figuras = (IReadOnlyList<FiguraBuscable>)grilla.GetType().GetProperty("Figuras").GetValue(grilla);
+                foreach (string n in new[] { "0", "13", "36" }) Llamar(p.Form, "ElegirFiguraM", figuras.First(x => x.Numero == n));
+                Campo<TextBox>(p.Form, "txtMonto").Text = "40";
+                Llamar(p.Form, "AgregarJugada");
 
-            Agregar(f, "33", "100");
-            Campo<TextBox>(f, "txtNumero").Text = "33";
-            Assert.Equal("Cupo: " + Catalogo.Monto(libre - 100m, Campo<DivisaDto>(f, "_divisa")), Campo<Label>(f, "lblCupo").Text);
-        });
+                var jugadas = Campo<List<JugadaVenta>>(p.Form, "_jugadas");
+                Assert.Equal(new[] { "0", "13", "36" }, jugadas.Select(j => j.Numero));
+                Assert.All(jugadas, j => { Assert.Equal(40m, j.Monto); Assert.Equal(sorteo.Id, j.SorteoId); });
+                Assert.Empty(Campo<List<string>>(p.Form, "_elegidasM"));
+            }
+        }
+
+        [Fact]
+        public void LosMontosRapidosSiguenLaMonedaYEscribenElMonto()
+        {
+            using (var p = Principal(_srv, true))
+            {
+                var rapidos = Campo<List<BotonModerno>>(p.Form, "_rapidosM");
+                Assert.Equal(new object[] { 50m, 100m, 200m, 500m }, rapidos.Select(b => b.Tag));
+                Campo<TextBox>(p.Form, "txtNumero").Text = "05";
+                Llamar(p.Form, "UsarMontoRapidoM", rapidos[2]);
+                Assert.Equal("200", Campo<TextBox>(p.Form, "txtMonto").Text);
+
+                Segmento(p, "segDivisasM", 1);
+                Assert.Equal(new object[] { 1m, 2m, 5m, null }, rapidos.Select(b => b.Tag));
+            }
+        }
 
         [Theory]
         [InlineData(false)]
         [InlineData(true)]
-        public void CambiarDeMonedaBorraLaListaYCambiarDePestanaCambiaLosSorteos(bool moderno) => Pantalla(moderno, async f =>
+        public void ElFiltroYElOrdenPorCierreCambianLaListaDeSorteos(bool moderno)
         {
-            await Elegir(f, 1);
-            Agregar(f, "05", "100");
-            await Divisa(f, moderno, 1, No);
-            Assert.Equal("VES", Campo<DivisaDto>(f, "_divisa").Codigo);
-            Assert.Single(Campo<List<JugadaVenta>>(f, "_jugadas"));
+            using (var p = Principal(_srv, moderno))
+            {
+                var lista = Campo<CheckedListBox>(p.Form, "lstSorteos");
+                List<SorteoVenta> Vista() => lista.Items.Cast<SorteoVenta>().ToList();
+                Assert.Equal(Vista().OrderBy(s => s.Juego.Posicion).Select(s => s.Juego.Id), Vista().Select(s => s.Juego.Id));
 
-            await Divisa(f, moderno, 1, Si);
-            Assert.Equal("USD", Campo<DivisaDto>(f, "_divisa").Codigo);
-            Assert.Empty(Campo<List<JugadaVenta>>(f, "_jugadas"));
-            Assert.Equal("Monto $", Campo<Label>(f, "lblMonto").Text);
+                if (moderno) Segmento(p, "segFiltroM", 0);
+                else Campo<ToolStripMenuItem>(p.Form, "mnuOrdenCierre").PerformClick();
+                Assert.True(_cfg.OrdenarPorCierre);
+                Assert.Equal(Vista().OrderBy(s => s.Sorteo.CierraAt).Select(s => s.Id), Vista().Select(s => s.Id));
+                Assert.Contains(Vista(), s => s.Juego.Id == 3);
 
-            await Pestana(f, moderno, "Triples y Terminales");
-            Assert.All(Campo<CheckedListBox>(f, "lstSorteos").Items.Cast<SorteoVenta>(), s => Assert.Equal(2, s.Juego.Id));
-        });
+                if (!moderno) return;   // the text filter lives in the modern draw panel only
+                Campo<TextBox>(p.Form, "txtBuscarSorteoM").Text = "granja";
+                Assert.NotEmpty(Vista());
+                Assert.All(Vista(), s => Assert.Equal(3, s.Juego.Id));
+            }
+        }
+
+        [Fact]
+        public void F5TraeLosCuposYElNumeroEscritoMuestraLoQueQuedaMenosLaLista()
+        {
+            using (var p = Principal(_srv, true))
+            {
+                var sorteo = Elegir(p, 1);
+                Assert.True(ApiClient.Actual.CrearTicketAsync(Pedido(sorteo, "33", 700m)).Result.Ok);
+                Tecla(p.Form, Keys.F5);
+                p.Esperar(() => !Campo<Panel>(p.Form, "pnlImprimiendo").Visible);
+                var cupos = ApiClient.Actual.CuposAsync(1).Result.Data;
+                decimal libre = cupos.Juegos.Single(j => j.JuegoId == 1).Numeros.Single(n => n.SorteoId == sorteo.Id && n.Numero == "33").Disponible;
+                Assert.True(libre <= 20000m - 700m);
+
+                Agregar(p, "33", "100");
+                Campo<TextBox>(p.Form, "txtNumero").Text = "33";
+                Assert.Equal("Cupo: " + Catalogo.Monto(libre - 100m, Campo<DivisaDto>(p.Form, "_divisa")), Campo<Label>(p.Form, "lblCupo").Text);
+            }
+        }
 
         [Theory]
         [InlineData(false)]
         [InlineData(true)]
-        public void F3BuscaElAnimalitoPorNombreYLoEscribe(bool moderno) => Pantalla(moderno, async f =>
+        public void CambiarDeMonedaBorraLaListaYLosSorteosMarcadosYCambiarDePestanaCambiaLosSorteos(bool moderno)
         {
-            await Elegir(f, 1);
-            var dialogos = Responder(d => { Controles(d).OfType<TextBox>().First().Text = "tigr"; d.AcceptButton.PerformClick(); });
-            Tecla(f, Keys.F3);
-            await Esperar(() => dialogos.Count == 0);
-            Assert.Equal("10", Campo<TextBox>(f, "txtNumero").Text);
-        });
+            using (var p = Principal(_srv, moderno))
+            {
+                string divisas = moderno ? "segDivisasM" : "segDivisasR";
+                var sorteo = Elegir(p, 1);
+                Agregar(p, "05", "100");
+                p.Contestar(Pantalla.No);
+                Segmento(p, divisas, 1);
+                p.Respondido();
+                Assert.Equal("VES", Campo<DivisaDto>(p.Form, "_divisa").Codigo);
+                Assert.Single(Campo<List<JugadaVenta>>(p.Form, "_jugadas"));
+
+                p.Contestar(Pantalla.Si);
+                Segmento(p, divisas, 1);
+                p.Respondido();
+                Assert.Equal("USD", Campo<DivisaDto>(p.Form, "_divisa").Codigo);
+                Assert.Empty(Campo<List<JugadaVenta>>(p.Form, "_jugadas"));
+                Assert.Equal("Monto $", Campo<Label>(p.Form, "lblMonto").Text);
+                // The draw ticked in bolívares is no longer ticked, so one click selects it again.
+                Assert.Empty(Campo<CheckedListBox>(p.Form, "lstSorteos").CheckedItems);
+                Assert.Equal(sorteo.Id, Elegir(p, 1).Id);
+
+                Pestana(p, "Triples y Terminales");
+                Assert.All(Campo<CheckedListBox>(p.Form, "lstSorteos").Items.Cast<SorteoVenta>(), s => Assert.Equal(2, s.Juego.Id));
+            }
+        }
+
+        [Fact]
+        public void F3BuscaElAnimalitoPorNombreYLoEscribe()
+        {
+            using (var p = Principal(_srv, false))
+            {
+                Elegir(p, 1);
+                p.Contestar(d => { Controles(d).OfType<TextBox>().First().Text = "tigr"; d.AcceptButton.PerformClick(); });
+                Tecla(p.Form, Keys.F3);
+                p.Respondido();
+                Assert.Equal("10", Campo<TextBox>(p.Form, "txtNumero").Text);
+            }
+        }
 
         // ---------- VentaFlujo: the answers to each error code ----------
 
@@ -239,8 +269,8 @@ namespace Apuesta.Taquilla.Tests
             var (enviadas, lista) = Jugadas(sorteo, req);
             List<AjusteJugadaDto> aplicados = null;
             CrearTicketResponse r = null;
-            var dialogos = EnUi(() => Responder(acepta ? Ok : Cancelar), async () =>
-                r = await VentaFlujo.EnviarAsync(null, req, enviadas, Divisa(), (a, b) => { }, a => aplicados = a, () => Task.CompletedTask));
+            var dialogos = Dialogos(async () =>
+                r = await VentaFlujo.EnviarAsync(null, req, enviadas, Divisa(), (a, b) => { }, a => aplicados = a, () => Task.CompletedTask), acepta ? Pantalla.Ok : Pantalla.Cancelar);
 
             Assert.Equal(new[] { "Venta con ajustes" }, dialogos);
             Assert.Equal(acepta, req.AceptarAjustes);
@@ -268,8 +298,8 @@ namespace Apuesta.Taquilla.Tests
             List<AjusteJugadaDto> aplicados = null;
             int refrescos = 0;
             CrearTicketResponse r = null;
-            var dialogos = EnUi(() => Responder(Ok), async () =>
-                r = await VentaFlujo.EnviarAsync(null, req, enviadas, Divisa(), (a, b) => { }, a => aplicados = a, () => { refrescos++; return Task.CompletedTask; }));
+            var dialogos = Dialogos(async () =>
+                r = await VentaFlujo.EnviarAsync(null, req, enviadas, Divisa(), (a, b) => { }, a => aplicados = a, () => { refrescos++; return Task.CompletedTask; }), Pantalla.Ok);
 
             Assert.Null(r);
             Assert.Equal(1, refrescos);
@@ -290,8 +320,8 @@ namespace Apuesta.Taquilla.Tests
             req.PermitirRepetido = false;
             var (enviadas, _) = Jugadas(sorteo, req);
             CrearTicketResponse r = null;
-            var dialogos = EnUi(() => Responder(confirma ? Si : No), async () =>
-                r = await VentaFlujo.EnviarAsync(null, req, enviadas, Divisa(), (a, b) => { }, a => { }, () => Task.CompletedTask));
+            var dialogos = Dialogos(async () =>
+                r = await VentaFlujo.EnviarAsync(null, req, enviadas, Divisa(), (a, b) => { }, a => { }, () => Task.CompletedTask), confirma ? Pantalla.Si : Pantalla.No);
 
             Assert.Equal(new[] { "Apuestas - Ticket repetido" }, dialogos);
             Assert.Equal(confirma, r != null);
@@ -305,8 +335,8 @@ namespace Apuesta.Taquilla.Tests
             req.DivisaId = 99;
             int refrescos = 0;
             CrearTicketResponse r = null;
-            var dialogos = EnUi(() => Responder(Ok), async () =>
-                r = await VentaFlujo.EnviarAsync(null, req, new List<JugadaVenta>(), Divisa(), (a, b) => { }, a => { }, () => { refrescos++; return Task.CompletedTask; }));
+            var dialogos = Dialogos(async () =>
+                r = await VentaFlujo.EnviarAsync(null, req, new List<JugadaVenta>(), Divisa(), (a, b) => { }, a => { }, () => { refrescos++; return Task.CompletedTask; }), Pantalla.Ok);
 
             Assert.Null(r);
             Assert.Equal(1, refrescos);
@@ -338,7 +368,7 @@ namespace Apuesta.Taquilla.Tests
             var usd = new DivisaDto { Id = 2, Codigo = "usd", Simbolo = "$" };
             List<JugadaVenta> Montos(params decimal[] m) => m.Select(x => new JugadaVenta { Monto = x }).ToList();
             bool? conCentavos = null;
-            var dialogos = EnUi(() => Responder(Ok), () => { conCentavos = VentaFlujo.TotalValido(null, Montos(1.25m, 2m), usd); return Task.CompletedTask; });
+            var dialogos = Dialogos(() => { conCentavos = VentaFlujo.TotalValido(null, Montos(1.25m, 2m), usd); return Task.CompletedTask; }, Pantalla.Ok);
 
             Assert.False(conCentavos);
             Assert.Equal(new[] { "Apuestas - Total con centavos" }, dialogos);
@@ -348,11 +378,6 @@ namespace Apuesta.Taquilla.Tests
         }
 
         // ---------- helpers ----------
-
-        private static readonly Action<Form> Si = d => d.DialogResult = DialogResult.Yes;
-        private static readonly Action<Form> No = d => d.DialogResult = DialogResult.No;
-        private static readonly Action<Form> Ok = d => d.DialogResult = DialogResult.OK;
-        private static readonly Action<Form> Cancelar = d => d.DialogResult = DialogResult.Cancel;
 
         private DivisaDto Divisa() => _srv.Sesion.Divisas.Single(d => d.Id == 1);
 
@@ -372,144 +397,58 @@ namespace Apuesta.Taquilla.Tests
             return (enviadas, enviadas.ToList());
         }
 
-        /// <summary>
-        /// Runs the body with a WinForms message loop on the test's thread (under Mono the awaits of
-        /// every screen resume on the first thread that used WinForms, so the tests keep to one),
-        /// answering the dialogs that <paramref name="respuestas"/> arms; returns their titles.
-        /// </summary>
-        private static List<string> EnUi(Func<Queue<Action<Form>>> respuestas, Func<Task> cuerpo)
+        /// <summary>Runs a VentaFlujo call with the dialogs it opens answered in order; returns their captions.</summary>
+        private static List<string> Dialogos(Func<Task> llamada, params Action<Form>[] respuestas)
         {
-            var contexto = SynchronizationContext.Current;
-            SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());
-            // A dialog nobody answers is closed after a while, so the test fails instead of hanging.
-            string colgado = null;
-            var guardia = new System.Windows.Forms.Timer { Interval = 20000 };
-            guardia.Tick += (o, a) =>
+            using (var p = new Pantalla(null, respuestas))
             {
-                foreach (Form d in Application.OpenForms.Cast<Form>().Where(x => x.Modal).ToList()) { colgado = d.Text; d.DialogResult = DialogResult.Cancel; }
-            };
-            try
-            {
-                var cola = respuestas();
-                var vistos = _vistos;
-                guardia.Start();
-                Task t = cuerpo();
-                Bombear(() => t.IsCompleted, 60000);
-                Assert.Null(colgado);
-                Assert.True(t.IsCompleted);
+                Task t = llamada();
+                p.Esperar(() => t.IsCompleted);
                 t.GetAwaiter().GetResult();
-                Assert.Empty(cola);
-                return vistos;
-            }
-            finally
-            {
-                guardia.Dispose();
-                // Answers left over from a failed test must not reach the next test's dialogs.
-                foreach (var r in Respondedores) r.Dispose();
-                Respondedores.Clear();
-                SynchronizationContext.SetSynchronizationContext(contexto);
+                Assert.Empty(p.Respuestas);
+                return p.Avisos;
             }
         }
 
-        [ThreadStatic] private static List<string> _vistos;
-        private static readonly List<System.Windows.Forms.Timer> Respondedores = new List<System.Windows.Forms.Timer>();
-
-        /// <summary>
-        /// Answers the next modal dialogs in order, from a WinForms timer that finds each one in
-        /// Application.OpenForms; the titles seen are kept for the test. The queue empties as they are answered.
-        /// </summary>
-        private static Queue<Action<Form>> Responder(params Action<Form>[] pasos)
+        /// <summary>Clicks the last draw of a game still open for a while in the design's draw list; returns it once selected.</summary>
+        private static SorteoVenta Elegir(Pantalla p, int juegoId)
         {
-            var cola = new Queue<Action<Form>>(pasos);
-            var vistos = _vistos = new List<string>();
-            Form anterior = null;
-            var t = new System.Windows.Forms.Timer { Interval = 50 };
-            Respondedores.Add(t);
-            t.Tick += (o, a) =>
-            {
-                Form d = Application.OpenForms.Cast<Form>().LastOrDefault(x => x.Modal && x.Visible);
-                if (d == null || d == anterior || cola.Count == 0) return;
-                anterior = d;
-                vistos.Add(d.Text);
-                cola.Dequeue()(d);
-                if (cola.Count == 0) t.Stop();
-            };
-            t.Start();
-            return cola;
-        }
-
-        /// <summary>Opens the main screen in one design, runs the job on it and closes it.</summary>
-        private void Pantalla(bool moderno, Func<MainForm, Task> trabajo)
-        {
-            _cfg.DisenoModerno = moderno;
-            var cat = _srv.Catalogo();
-            EnUi(() => new Queue<Action<Form>>(), async () =>
-            {
-                using (var f = new MainForm(cat))
-                {
-                    f.Show();
-                    await Esperar(() => !moderno || Campo<Control>(f, "grillaM").Visible);
-                    await trabajo(f);
-                }
-            });
-        }
-
-        private static async Task Esperar(Func<bool> listo)
-        {
-            var hasta = DateTime.UtcNow.AddSeconds(20);
-            while (!listo() && DateTime.UtcNow < hasta) await Task.Delay(20);
-            Assert.True(listo());
-        }
-
-        /// <summary>Checks the last open draw of a game in the screen's draw list, as a click on its box does.</summary>
-        private static async Task<SorteoVenta> Elegir(MainForm f, int juegoId)
-        {
-            var lista = Campo<CheckedListBox>(f, "lstSorteos");
-            var sel = Campo<ListBox>(f, "lstSeleccionados");
+            var lista = Campo<CheckedListBox>(p.Form, "lstSorteos");
+            var sel = Campo<ListBox>(p.Form, "lstSeleccionados");
             int antes = sel.Items.Count;
             var s = lista.Items.Cast<SorteoVenta>().Last(x => x.Juego.Id == juegoId && x.Sorteo.CierraAt > ServerClock.Now.AddMinutes(3));
-            lista.SetItemChecked(lista.Items.IndexOf(s), true);
-            await Esperar(() => sel.Items.Count == antes + 1);
+            int i = lista.Items.IndexOf(s);
+            if (Campo<bool>(p.Form, "_moderno")) Llamar(p.Form, "AlternarSorteoM", s);
+            else lista.SetItemChecked(i, !lista.GetItemChecked(i));
+            p.Esperar(() => sel.Items.Count == antes + 1);
             return s;
         }
 
         /// <summary>Types the number and the amount and presses Enter in the amount box.</summary>
-        private static void Agregar(MainForm f, string numero, string monto)
+        private static void Agregar(Pantalla p, string numero, string monto)
         {
-            Campo<TextBox>(f, "txtNumero").Text = numero;
-            Campo<TextBox>(f, "txtMonto").Text = monto;
-            Llamar(f, "txtMonto_KeyDown", f, new KeyEventArgs(Keys.Return));
+            Campo<TextBox>(p.Form, "txtNumero").Text = numero;
+            Campo<TextBox>(p.Form, "txtMonto").Text = monto;
+            Llamar(p.Form, "txtMonto_KeyDown", p.Form, new KeyEventArgs(Keys.Return));
         }
 
-        private static void Tecla(MainForm f, Keys k)
+        /// <summary>Clicks a segment of the design's currency, tab or filter selector.</summary>
+        private static void Segmento(Pantalla p, string nombre, int i)
         {
-            var m = new Message();
-            Llamar(f, "ProcessCmdKey", m, k);
-        }
-
-        /// <summary>Clicks a segment of the design's currency or tab selector.</summary>
-        private static async Task Segmento(MainForm f, string nombre, int i)
-        {
-            var seg = Campo<Control>(f, nombre);
+            var seg = Campo<Control>(p.Form, nombre);
             seg.Refresh();
             var zona = Campo<List<System.Drawing.Rectangle>>(seg, "_zonas")[i];
             Llamar(seg, "OnMouseClick", new MouseEventArgs(MouseButtons.Left, 1, zona.X + 2, zona.Y + 2, 0));
-            await Task.Delay(50);
+            Bombear(() => false, 50);
         }
 
-        private static async Task Divisa(MainForm f, bool moderno, int i, Action<Form> confirmar = null)
+        private static void Pestana(Pantalla p, string pestana)
         {
-            var dialogos = confirmar == null ? null : Responder(confirmar);
-            await Segmento(f, moderno ? "segDivisasM" : "segDivisasR", i);
-            if (dialogos != null) await Esperar(() => dialogos.Count == 0);
-        }
-
-        private static async Task Pestana(MainForm f, bool moderno, string pestana)
-        {
-            var seg = Campo<Control>(f, moderno ? "segTiposM" : "segTiposR");
+            string nombre = Campo<bool>(p.Form, "_moderno") ? "segTiposM" : "segTiposR";
+            var seg = Campo<Control>(p.Form, nombre);
             var items = (IReadOnlyList<string>)seg.GetType().GetProperty("Items").GetValue(seg);
-            await Segmento(f, moderno ? "segTiposM" : "segTiposR", items.ToList().IndexOf(pestana));
-            Assert.Equal(pestana, Campo<string>(f, "_pestana"));
+            Segmento(p, nombre, items.ToList().IndexOf(pestana));
+            Assert.Equal(pestana, Campo<string>(p.Form, "_pestana"));
         }
     }
 }

@@ -494,6 +494,8 @@ namespace Apuesta.Taquilla.UI
             colMonto.Text = "Monto " + _divisa.Simbolo;
             RenovadoDivisa(_divisa.Codigo == "USD");
             _jugadas.Clear();          // la jugada pertenece a una divisa
+            for (int i = 0; i < lstSorteos.Items.Count; i++)
+                if (lstSorteos.GetItemChecked(i)) lstSorteos.SetItemChecked(i, false);
             _seleccionados.Clear();
             _cupos = null;
             RefrescarSorteos();
