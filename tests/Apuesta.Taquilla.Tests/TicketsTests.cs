@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Net.Http;
 using System.Text;
-using System.Threading;
 using System.Windows.Forms;
 using Apuesta.Contracts;
 using Apuesta.Taquilla.Domain;
