@@ -42,7 +42,8 @@ namespace Apuesta.Taquilla.Tests
     /// where the screen's awaits resume, as in the program. A timer answers the modal dialogs it
     /// opens: first with the answers queued in Respuestas, in order; then message boxes with Yes,
     /// the serial dialog with Serial, the ticket chooser with the ticket of Dia, others with their
-    /// AcceptButton. Avisos keeps the captions of the message boxes and of the queue's dialogs.
+    /// AcceptButton. Avisos keeps the captions of the message boxes and of the queue's dialogs,
+    /// Fallos the exceptions that the screen's handlers let out.
     /// </summary>
     internal sealed class Pantalla : IDisposable
     {
@@ -51,6 +52,7 @@ namespace Apuesta.Taquilla.Tests
         private readonly HashSet<Form> _vistos = new HashSet<Form>();
         public readonly Form Form;
         public readonly List<string> Avisos = new List<string>();
+        public readonly List<Exception> Fallos = new List<Exception>();
         public readonly Queue<Action<Form>> Respuestas;
         public string Serial;
         public DateTime Dia;
@@ -73,6 +75,20 @@ namespace Apuesta.Taquilla.Tests
             };
             _timer.Start();
             form?.Show();
+        }
+
+        /// <summary>
+        /// Makes the handler started next keep in Fallos what it throws after an await, which Mono
+        /// would drop. Mono puts its own context back whenever a control is made, so call it just
+        /// before the click.
+        /// </summary>
+        public void Vigilar() => SynchronizationContext.SetSynchronizationContext(new Contexto { Fallos = Fallos });
+
+        private sealed class Contexto : SynchronizationContext
+        {
+            private readonly WindowsFormsSynchronizationContext _ui = new WindowsFormsSynchronizationContext();
+            public List<Exception> Fallos;
+            public override void Post(SendOrPostCallback d, object state) => _ui.Post(s => { try { d(s); } catch (Exception e) { Fallos.Add(e); } }, state);
         }
 
         private void Responder(Form d)

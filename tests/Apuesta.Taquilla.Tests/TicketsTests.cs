@@ -107,9 +107,20 @@ namespace Apuesta.Taquilla.Tests
                 p.Clic("btnPagar", () => p.Avisos.Count == 1 && pagar.Enabled);
                 Assert.Equal("Apuestas - Serial inválido", p.Avisos[0]);
 
+                // The number edited while a payment is pending: its error leaves Pay off.
+                p.Vigilar();
+                pagar.PerformClick();
+                p.Escribir("txtControl", "9" + gana.Control);
+                p.Esperar(() => p.Avisos.Count == 2);
+                Pantallas.Bombear(() => p.Fallos.Count > 0, 500);
+                Assert.Empty(p.Fallos);
+                Assert.False(pagar.Enabled);
+                p.Escribir("txtControl", gana.Control.ToString());
+                p.Clic("btnAccion", () => pagar.Enabled);
+
                 p.Serial = gana.Serial;
-                p.Clic("btnPagar", () => p.Avisos.Count == 2);
-                Assert.Equal("Apuestas - Pago realizado", p.Avisos[1]);
+                p.Clic("btnPagar", () => p.Avisos.Count == 3);
+                Assert.Equal("Apuestas - Pago realizado", p.Avisos[2]);
                 Assert.Equal("Ticket N° " + gana.Control + " - PAGADO", p.Detalle);
                 Assert.False(pagar.Enabled);
             }
@@ -205,6 +216,13 @@ namespace Apuesta.Taquilla.Tests
                 Assert.Equal(new[] { "Animalitos Centro", Catalogo.Monto(rep.Items[0].Venta) }, Fila(0).Take(2));
                 Assert.Equal(new[] { "TOTAL Bs", Catalogo.Monto(rep.Items.Sum(i => i.Venta)) }, Fila(rep.Items.Count).Take(2));
                 Assert.Equal(Catalogo.Monto(rep.Items.Sum(i => i.Total) - rep.Participacion), Fila(rep.Items.Count + 2)[6]);
+
+                // A currency picked while a search runs is loaded when it ends.
+                ReporteVentasDto usd = ApiClient.Actual.ReporteVentasAsync(2, ServerClock.Today, ServerClock.Today).Result.Data;
+                p.Ver<Button>("btnBuscar").PerformClick();
+                p.Ver<ComboBox>("cboDivisa").SelectedIndex = cat.Divisas.FindIndex(d => d.Id == 2);
+                p.Esperar(() => p.Ver<Button>("btnBuscar").Enabled);
+                Assert.Equal(new[] { "TOTAL $", Catalogo.Monto(usd.Items.Sum(i => i.Venta)) }, Fila(usd.Items.Count).Take(2));
             }
             string impreso = TicketFormatter.ResumenVentas(rep, cat.Divisa(Bs), false, cat, ServerClock.Now);
             Assert.Matches("TOT. VENTAS: +" + Catalogo.Monto(rep.Items.Sum(i => i.Venta)).Replace(".", "\\."), impreso);
@@ -225,6 +243,21 @@ namespace Apuesta.Taquilla.Tests
                 Assert.Equal("Pendiente", Fila(pendiente).Cells["colEstado"].Value);
                 Assert.Equal(TicketDetalleView.ColorEstado(EstadoTicket.Pendiente), Fila(pendiente).DefaultCellStyle.BackColor);
                 Assert.Equal(TicketDetalleView.ColorEstado(EstadoTicket.Anulado), Fila(anulado).DefaultCellStyle.BackColor);
+
+                // A status picked while a search runs is loaded when it ends.
+                p.Ver<Button>("btnBuscar").PerformClick();
+                p.Ver<ComboBox>("cboEstado").SelectedIndex = 5;
+                p.Esperar(() => p.Ver<Button>("btnBuscar").Enabled);
+                Assert.NotNull(Fila(anulado));
+                Assert.All(grid.Rows.Cast<DataGridViewRow>(), r => Assert.Equal("Anulado", r.Cells["colEstado"].Value));
+
+                // The printed listing states the range that was loaded, not one typed since.
+                string hoy = ServerClock.Today.ToString("dd/MM/yyyy"), vista = null;
+                p.Ver<DateTimePicker>("dtpDesde").Value = ServerClock.Today.AddDays(-1);
+                p.Contestar(d => { vista = d.Controls.Find("txtTexto", true)[0].Text; d.DialogResult = DialogResult.Cancel; });
+                p.Ver<Button>("btnImprimir").PerformClick();
+                p.Respondido();
+                Assert.Contains("Periodo: " + hoy + " - " + hoy, vista);
             }
             using (var p = new Pantalla(new VerTicketForm(cat, pendiente.Control, pendiente.Fecha)))
             {

@@ -201,19 +201,20 @@ internal static class RawPrinter
     [DllImport("winspool.drv", EntryPoint = "OpenPrinterW", SetLastError = true, CharSet = CharSet.Unicode, ExactSpelling = true)]
     private static extern bool OpenPrinter(string szPrinter, out IntPtr hPrinter, IntPtr pd);
 
-    [DllImport("winspool.drv", EntryPoint = "ClosePrinter", SetLastError = true, ExactSpelling = true)]
+    // The closing calls keep no error of their own, so Imprimir reports the failed call's.
+    [DllImport("winspool.drv", EntryPoint = "ClosePrinter", ExactSpelling = true)]
     private static extern bool ClosePrinter(IntPtr hPrinter);
 
     [DllImport("winspool.drv", EntryPoint = "StartDocPrinterW", SetLastError = true, CharSet = CharSet.Unicode, ExactSpelling = true)]
     private static extern bool StartDocPrinter(IntPtr hPrinter, int level, [In] DOCINFO di);
 
-    [DllImport("winspool.drv", EntryPoint = "EndDocPrinter", SetLastError = true, ExactSpelling = true)]
+    [DllImport("winspool.drv", EntryPoint = "EndDocPrinter", ExactSpelling = true)]
     private static extern bool EndDocPrinter(IntPtr hPrinter);
 
     [DllImport("winspool.drv", EntryPoint = "StartPagePrinter", SetLastError = true, ExactSpelling = true)]
     private static extern bool StartPagePrinter(IntPtr hPrinter);
 
-    [DllImport("winspool.drv", EntryPoint = "EndPagePrinter", SetLastError = true, ExactSpelling = true)]
+    [DllImport("winspool.drv", EntryPoint = "EndPagePrinter", ExactSpelling = true)]
     private static extern bool EndPagePrinter(IntPtr hPrinter);
 
     [DllImport("winspool.drv", EntryPoint = "WritePrinter", SetLastError = true, ExactSpelling = true)]

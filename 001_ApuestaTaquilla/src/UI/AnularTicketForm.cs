@@ -106,6 +106,7 @@ namespace Apuesta.Taquilla.UI
             // returns.
             btnAccion.Enabled = false;
             Cursor = Cursors.WaitCursor;
+            string buscado = txtControl.Text;
             try
             {
                 TicketDto t;
@@ -127,6 +128,8 @@ namespace Apuesta.Taquilla.UI
                     t = (res.Data ?? new System.Collections.Generic.List<TicketDto>())
                         .FirstOrDefault(x => x.Fecha.Date == ServerClock.Today);
                 }
+                // A number or checkbox changed while awaiting makes this result stale.
+                if (chkUltimo.Checked != ultimo || txtControl.Text != buscado) return;
 
                 // The date is checked again because the last-sale path does not filter by day, so
                 // a last sale from an earlier day counts as no ticket.

@@ -591,13 +591,14 @@ namespace Apuesta.Taquilla.UI
             // Calls the protected OnClick directly, which raises Click and applies the button's
             // DialogResult to the form without PerformClick's check that the button can be
             // selected. If the lookup returns null nothing is clicked; PerformClick is used only
-            // when an exception is thrown.
+            // when the call itself fails, and an exception from the handler is rethrown as it is.
             try
             {
                 var onClick = typeof(Button).GetMethod("OnClick", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic,
                     null, new[] { typeof(EventArgs) }, null);
                 onClick?.Invoke(b, new object[] { EventArgs.Empty });
             }
+            catch (System.Reflection.TargetInvocationException ex) { System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(ex.InnerException).Throw(); }
             catch (Exception) { b.PerformClick(); }
         }
 

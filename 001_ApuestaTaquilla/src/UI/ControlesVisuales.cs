@@ -286,15 +286,17 @@ namespace Apuesta.Taquilla.UI
 				return;
 			}
 			int max = _altoTotal - alto;
-			_desplazamiento = Math.Max(0, Math.Min(_desplazamiento, max));
+			int valor = Math.Max(0, Math.Min(_desplazamiento, max));
 			_barra.Minimum = 0;
 			// A WinForms scrollbar's highest reachable Value is Maximum - LargeChange + 1, here
 			// total minus height. Example: total 500 and height 200 allow 0 to 300, matching max.
 			_barra.Maximum = _altoTotal - 1;
 			_barra.LargeChange = Math.Max(1, alto);
 			_barra.SmallChange = EstiloModerno.S(36);
-			// Assigning Value raises ValueChanged, which repaints.
-			if (_barra.Value != _desplazamiento) _barra.Value = _desplazamiento;
+			// Lowering Maximum may already have pulled Value (and through ValueChanged the offset)
+			// down to Maximum, past max; assigning the clamped value raises ValueChanged, which
+			// sets the offset and repaints.
+			if (_barra.Value != valor) _barra.Value = valor;
 			if (!_barra.Visible) _barra.Visible = true;
 		}
 

@@ -27,6 +27,9 @@ namespace Apuesta.Taquilla.UI
 {
     public partial class MainForm : Form
     {
+        /// <summary>Bold underlined font of the rows at their maximum, made once and shared.</summary>
+        private Font _fuenteTope;
+
         /// <summary>
         /// Sorts the plays and rebuilds the list view from scratch. Every change to `_jugadas` must
         /// be followed by this call so the rows, the count, the total and the other layouts stay in
@@ -64,7 +67,7 @@ namespace Apuesta.Taquilla.UI
                 // amount 100 the row turns bold and underlined. Without a config for the game and
                 // currency nothing is marked.
                 if (cfg != null && j.Monto >= cfg.MaxApuesta)
-                    it.Font = new Font(lvJugadas.Font, FontStyle.Bold | FontStyle.Underline);
+                    it.Font = _fuenteTope ?? (_fuenteTope = new Font(lvJugadas.Font, FontStyle.Bold | FontStyle.Underline));
                 lvJugadas.Items.Add(it);
             }
             lvJugadas.EndUpdate();

@@ -313,8 +313,9 @@ namespace Apuesta.Taquilla.UI
         }
 
         /// <summary>
-        /// Rebuilds the currency tabs on the first call or when the catalog's currency Ids differ;
-        /// otherwise only refreshes the currency object and its draws, leaving plays untouched.
+        /// Rebuilds the currency tabs on the first call, while no currency is chosen or when the
+        /// catalog's currency Ids differ; otherwise only refreshes the currency object and its
+        /// draws, leaving plays untouched.
         /// </summary>
         void AplicarCatalogo(bool primeraVez)
         {
@@ -325,7 +326,7 @@ namespace Apuesta.Taquilla.UI
             bool tripletas = _cat.HayTripletas;
             mnuTripleta.Visible = tripletas;
 
-            if (primeraVez || !MismasDivisas())
+            if (primeraVez || _divisa == null || !MismasDivisas())
             {
                 int idPrevio = _divisa?.Id ?? 0;
                 _actualizandoListas = true;

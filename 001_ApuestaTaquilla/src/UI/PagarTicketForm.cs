@@ -63,9 +63,13 @@ namespace Apuesta.Taquilla.UI
             // returns.
             btnAccion.Enabled = false;
             Cursor = Cursors.WaitCursor;
+            string buscado = txtControl.Text;
             try
             {
                 var r = await ApiClient.Actual.BuscarTicketsAsync(control);
+                // A number edited while awaiting makes this result stale; the new number needs its
+                // own search.
+                if (txtControl.Text != buscado) return;
                 if (!r.Ok)
                 {
                     Ui.ErrorApi(this, r);
@@ -130,7 +134,8 @@ namespace Apuesta.Taquilla.UI
                 {
                     MostrarError(r);
                     // Si el serial estaba mal se permite reintentar; si no, no tiene caso.
-                    btnPagar.Enabled = _ticket.Estado == (int)EstadoTicket.Activo && r.Code == "SERIAL_INVALIDO";
+                    // _ticket is null when the number was edited while awaiting, and Pay stays off.
+                    btnPagar.Enabled = _ticket?.Estado == (int)EstadoTicket.Activo && r.Code == "SERIAL_INVALIDO";
                     return;
                 }
 

@@ -66,10 +66,12 @@ namespace Apuesta.Taquilla.UI
             try
             {
                 // Previous results are cleared before the lookup, so a failed or cancelled search
-                // leaves Jugadas empty and Load disabled instead of holding stale plays.
+                // leaves Jugadas empty, Load disabled and Enter on Search instead of holding stale
+                // plays.
                 lvJugadas.Items.Clear();
                 Jugadas.Clear();
                 btnCargar.Enabled = false;
+                AcceptButton = btnBuscar;
 
                 var r = await ApiClient.Actual.BuscarTicketsAsync(control);
                 if (!r.Ok)
@@ -161,10 +163,10 @@ namespace Apuesta.Taquilla.UI
                 if (seleccion.Jugadas.Any(j => !j.SorteoId.HasValue))
                     Ui.Info(this, "Las tripletas del ticket no se repiten desde esta pantalla.", "Información");
 
-                // Load is enabled only when a repeatable play exists, and it replaces Search as
-                // the Enter key target.
+                // Load is enabled only when a repeatable play exists, and then it replaces Search
+                // as the Enter key target.
                 btnCargar.Enabled = Jugadas.Count > 0;
-                AcceptButton = btnCargar;
+                if (btnCargar.Enabled) AcceptButton = btnCargar;
             }
             finally
             {

@@ -32,10 +32,14 @@ namespace Apuesta.Taquilla.UI
         /// </summary>
         private List<ReporteTicketItemDto> _lista;
         /// <summary>
-        /// Is true while a load is running, so Buscar ignores overlapping calls instead of queuing
-        /// them.
+        /// Is true while a load is running, so Buscar ignores overlapping calls; a currency or status
+        /// picked meanwhile is loaded when the running load ends.
         /// </summary>
         private bool _cargando;
+        /// <summary>
+        /// Date range of _lista, which the printed listing states.
+        /// </summary>
+        private DateTime _desde, _hasta;
 
         private IContainer components;
         private Panel pnlFiltros;
@@ -104,17 +108,23 @@ namespace Apuesta.Taquilla.UI
             _cargando = true;
             btnBuscar.Enabled = btnImprimir.Enabled = false;
             Cursor = Cursors.WaitCursor;
+            // The filter is read once, so the rows and totals use the currency that was asked for.
+            DivisaDto divisa = Divisa;
+            int? estado = Estado;
+            DateTime desde = dtpDesde.Value.Date, hasta = dtpHasta.Value.Date;
             try
             {
                 grid.Rows.Clear();
                 lblTotales.Text = string.Empty;
                 // The .Date calls drop the time of day, so the range runs from one whole day to
                 // another.
-                var r = await ApiClient.Actual.ReporteTicketsAsync(Divisa.Id, dtpDesde.Value.Date, dtpHasta.Value.Date, Estado);
+                var r = await ApiClient.Actual.ReporteTicketsAsync(divisa.Id, desde, hasta, estado);
                 // This early return still passes through finally, which clears _cargando and turns
                 // the buttons back on.
                 if (!r.Ok) { _lista = null; Ui.ErrorApi(this, r, "No se pudo cargar el reporte."); return; }
                 _lista = r.Data ?? new List<ReporteTicketItemDto>();
+                _desde = desde;
+                _hasta = hasta;
 
                 foreach (var t in _lista)
                 {
@@ -125,8 +135,8 @@ namespace Apuesta.Taquilla.UI
                     int i = grid.Rows.Add(
                         t.Fecha.ToString("dd/MM/yyyy"), t.Control,
                         t.CreatedAt.ToString("hh:mm tt", CultureInfo.InvariantCulture),
-                        Catalogo.Monto(t.Total, Divisa),
-                        t.Premio > 0 ? Catalogo.Monto(t.Premio, Divisa) : string.Empty,
+                        Catalogo.Monto(t.Total, divisa),
+                        t.Premio > 0 ? Catalogo.Monto(t.Premio, divisa) : string.Empty,
                         EstadoTicket.Nombre(t.Estado),
                         dt.HasValue ? dt.Value.ToString("dd/MM hh:mm tt", CultureInfo.InvariantCulture) : string.Empty);
                     // The row keeps its DTO in Tag so a double-click can tell which ticket to
@@ -142,9 +152,9 @@ namespace Apuesta.Taquilla.UI
                 lblTotales.Text = string.Format(
                     "Tickets: {0}    Venta: {1}    Premios: {2}    Pagado: {3}    Anulados: {4}",
                     _lista.Count,
-                    Catalogo.Monto(activos.Sum(t => t.Total), Divisa),
-                    Catalogo.Monto(activos.Sum(t => t.Premio), Divisa),
-                    Catalogo.Monto(activos.Where(t => t.Estado == 2).Sum(t => t.Premio), Divisa),
+                    Catalogo.Monto(activos.Sum(t => t.Total), divisa),
+                    Catalogo.Monto(activos.Sum(t => t.Premio), divisa),
+                    Catalogo.Monto(activos.Where(t => t.Estado == 2).Sum(t => t.Premio), divisa),
                     _lista.Count(t => t.Estado == -1));
             }
             finally
@@ -153,6 +163,7 @@ namespace Apuesta.Taquilla.UI
                 btnBuscar.Enabled = btnImprimir.Enabled = true;
                 Cursor = Cursors.Default;
             }
+            if (Divisa != divisa || Estado != estado) await Buscar();
         }
 
         private void grid_CellDoubleClick(object sender, DataGridViewCellEventArgs e)
@@ -167,7 +178,7 @@ namespace Apuesta.Taquilla.UI
         private async void btnImprimir_Click(object sender, EventArgs e)
         {
             if (_lista == null) { Ui.Aviso(this, "Primero genere el reporte.", "Atención"); return; }
-            string texto = TicketFormatter.ListadoTickets(_lista, Estado, Divisa, _cat, dtpDesde.Value.Date, dtpHasta.Value.Date, ServerClock.Now);
+            string texto = TicketFormatter.ListadoTickets(_lista, Estado, Divisa, _cat, _desde, _hasta, ServerClock.Now);
             if (!VistaPreviaForm.Confirmar(this, texto, "Confirme la impresión")) return;
             // Printing runs on a worker thread so the form keeps responding; a null result means
             // it succeeded.

@@ -96,13 +96,15 @@ namespace Apuesta.Taquilla.UI
 
         private async Task Buscar()
         {
-            // A currency change or click that arrives during a load is dropped, not queued.
+            // A click that arrives during a load is dropped, not queued; a currency picked meanwhile
+            // is loaded when the running load ends.
             if (_cargando || Divisa == null) return;
             _cargando = true; btnBuscar.Enabled = btnImprimir.Enabled = false; Cursor = Cursors.WaitCursor;
+            DivisaDto divisa = Divisa;
             try
             {
                 grid.Rows.Clear();
-                var b = await ApiClient.Actual.ReporteVentasAsync(Divisa.Id, dtpDesde.Value.Date, dtpHasta.Value.Date);
+                var b = await ApiClient.Actual.ReporteVentasAsync(divisa.Id, dtpDesde.Value.Date, dtpHasta.Value.Date);
                 // On failure the grid is left cleared and the report is discarded.
                 if (!b.Ok) { _reporte = null; Ui.ErrorApi(this, b, "No se pudo cargar el reporte."); return; }
                 _reporte = b.Data;
@@ -112,7 +114,7 @@ namespace Apuesta.Taquilla.UI
                                   (i.ComisionPct * 100).ToString("0.##") + "%", Catalogo.Monto(i.Comision), Catalogo.Monto(i.Total));
                 // The totals row sums the item values; its percentage cell stays empty because
                 // percentages do not add up.
-                var f = grid.Rows.Add("TOTAL " + Divisa.Simbolo, Catalogo.Monto(_reporte.Items.Sum(i => i.Venta)),
+                var f = grid.Rows.Add("TOTAL " + divisa.Simbolo, Catalogo.Monto(_reporte.Items.Sum(i => i.Venta)),
                     Catalogo.Monto(_reporte.Items.Sum(i => i.Premio)), Catalogo.Monto(_reporte.Items.Sum(i => i.Pagado)), "",
                     Catalogo.Monto(_reporte.Items.Sum(i => i.Comision)), Catalogo.Monto(_reporte.Items.Sum(i => i.Total)));
                 grid.Rows[f].DefaultCellStyle.Font = new Font(grid.Font, FontStyle.Bold);
@@ -123,13 +125,14 @@ namespace Apuesta.Taquilla.UI
                 {
                     grid.Rows.Add("PARTICIPACIÓN " + (_reporte.ParticipacionPct * 100).ToString("0.##") + "%",
                         "", "", "", "", "", Catalogo.Monto(_reporte.Participacion));
-                    var n = grid.Rows.Add("NETO FINAL " + Divisa.Simbolo, "", "", "", "", "",
+                    var n = grid.Rows.Add("NETO FINAL " + divisa.Simbolo, "", "", "", "", "",
                         Catalogo.Monto(_reporte.Items.Sum(i => i.Total) - _reporte.Participacion));
                     grid.Rows[n].DefaultCellStyle.Font = new Font(grid.Font, FontStyle.Bold);
                     grid.Rows[n].DefaultCellStyle.BackColor = Color.Gainsboro;
                 }
             }
             finally { _cargando = false; btnBuscar.Enabled = btnImprimir.Enabled = true; Cursor = Cursors.Default; }
+            if (Divisa != divisa) await Buscar();
         }
 
         private async void btnImprimir_Click(object sender, EventArgs e)
