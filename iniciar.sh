@@ -6,7 +6,7 @@ set -euo pipefail
 cd "$(dirname "$0")"
 export MONO_IOMAP=all
 dotnet build Apuestas.sln -nologo -v q
-bin=001_ApuestaTaquilla/bin/Debug/net48
+bin=src/Apuesta.Taquilla/bin/Debug/net48
 bash stubs/winspool/setup.sh "$bin"
 dotnet stubs/ApuestaServidor/bin/Debug/net10.0/ApuestaServidor.dll 5080 &
 servidor=$!
