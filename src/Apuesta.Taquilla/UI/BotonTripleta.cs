@@ -26,12 +26,12 @@ namespace Apuesta.Taquilla.UI
         protected override void OnPaint(PaintEventArgs e)
         {
             var g = e.Graphics;
-            // Outside the rounded corners the parent's background shows, or Rn.Fondo without a
+            // Outside the rounded corners the parent's background shows, or PaletaRenovada.Fondo without a
             // parent.
-            g.Clear(Parent?.BackColor ?? Rn.Fondo);
+            g.Clear(Parent?.BackColor ?? PaletaRenovada.Fondo);
             EstiloModerno.Suave(g);
-            Color fondo = !Enabled ? Color.FromArgb(236, 226, 200) : (_sobre ? Rn.DoradoClaro : Rn.Dorado);
-            Color tinta = Enabled ? Rn.TextoDorado : Color.FromArgb(150, 138, 110);
+            Color fondo = !Enabled ? Color.FromArgb(236, 226, 200) : (_sobre ? PaletaRenovada.DoradoClaro : PaletaRenovada.Dorado);
+            Color tinta = Enabled ? PaletaRenovada.TextoDorado : Color.FromArgb(150, 138, 110);
             EstiloModerno.Rellenar(g, new RectangleF(0.5f, 0.5f, Width - 1.5f, Height - 1.5f), EstiloModerno.S(10), fondo, null);
 
             // The icon is at most EstiloModerno.S(26) square, shrinks on short buttons to Height

@@ -317,7 +317,7 @@ namespace Apuesta.Taquilla.UI
         private void CrearBarraM()
         {
             // The order of these calls becomes the left-to-right order in AcomodarBarraM, since
-            // _lateralM keeps insertion order.
+            // _botonesBarraM keeps insertion order.
             AgregarBotonBarraM("Reportes", "reportes", (o, a) => MostrarMenuM(menuReportesM, (Control)o),
                 "Reportes", "Ventas y tickets").Desplegable = true;
             AgregarBotonBarraM("Pagar", "pagar", (o, a) => mnuPagar_Click(o, a),
@@ -350,7 +350,7 @@ namespace Apuesta.Taquilla.UI
 
         /// <summary>
         /// Creates a button with a starting 90×40 size, a tooltip and a click handler, and
-        /// registers it in the header and in _lateralM. AcomodarBarraM later sets its final
+        /// registers it in the header and in _botonesBarraM. AcomodarBarraM later sets its final
         /// position, width and icon-only mode.
         /// </summary>
         private BotonBarra AgregarBotonBarraM(string texto, string icono, EventHandler clic, string titulo, string ayuda)
@@ -364,7 +364,7 @@ namespace Apuesta.Taquilla.UI
             b.Click += clic;
             Ui.TooltipSimple(b, titulo, ayuda);
             pnlCabeceraM.Controls.Add(b);
-            _lateralM.Add(b);
+            _botonesBarraM.Add(b);
             return b;
         }
 
@@ -425,7 +425,7 @@ namespace Apuesta.Taquilla.UI
             btnTripletaM.Visible = hayTripletas;
             // The flowing row holds every registered button except exit, and includes Tripleta
             // only when the catalog has tripletas.
-            var propios = _lateralM.Where(b => b != btnSalirM && (b != btnTripletaM || hayTripletas)).ToList();
+            var propios = _botonesBarraM.Where(b => b != btnSalirM && (b != btnTripletaM || hayTripletas)).ToList();
             // Space runs from the end of the brand to 12 px before the status chip.
             int derDisponible = xEstado - EstiloModerno.S(12) - finMarca;
 
@@ -476,7 +476,7 @@ namespace Apuesta.Taquilla.UI
         private void ModernoHabilitar(bool habilitar)
         {
             if (!ModernoListo) return;
-            foreach (Control c in _lateralM.Concat<Control>(_rapidosM).Concat(new Control[] { btnEditarM, btnQuitarM,
+            foreach (Control c in _botonesBarraM.Concat<Control>(_rapidosM).Concat(new Control[] { btnEditarM, btnQuitarM,
                 btnLimpiarM, btnImprimirM, btnAgregarM, segDivisasM, segTiposM, segFiltroM, lstSorteosM, lnkLimpiarSeleccionM,
                 grillaM, lnkQuitarElegidasM, txtBuscarSorteoM, txtBuscarFiguraM }))
                 c.Enabled = habilitar;

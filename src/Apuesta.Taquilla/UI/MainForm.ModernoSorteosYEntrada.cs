@@ -293,8 +293,8 @@ namespace Apuesta.Taquilla.UI
         private void ElegirDivisaM(int i)
         {
             // Ignored while selling, without a catalog, for an index out of range, or when the
-            // index equals _indiceDivisaAnterior.
-            if (_vendiendo || _cat == null || i < 0 || i >= _cat.Divisas.Count || i == _indiceDivisaAnterior) return;
+            // index equals _indiceDivisaActual.
+            if (_vendiendo || _cat == null || i < 0 || i >= _cat.Divisas.Count || i == _indiceDivisaActual) return;
             // Declining the confirmation leaves the currency and the bet list untouched.
             if (_jugadas.Count > 0 && !Ui.Confirmar(this, "Al cambiar de moneda se borrará la lista de jugadas. ¿Desea continuar?", "Confirmación")) return;
             // The flag is raised only while the tab is synchronized and is reset in finally even

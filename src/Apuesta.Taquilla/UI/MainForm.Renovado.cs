@@ -30,15 +30,15 @@ namespace Apuesta.Taquilla.UI
             EstiloModerno.DobleBuffer(p);
             // The handler reads _superficieR on each paint, not the colour set above, so a later
             // currency change shows on the next repaint. The area outside the corners takes the
-            // parent's colour, or Rn.Fondo without a parent.
+            // parent's colour, or PaletaRenovada.Fondo without a parent.
             p.Paint += (o, e) =>
             {
-                var color = p.Parent?.BackColor ?? Rn.Fondo;
+                var color = p.Parent?.BackColor ?? PaletaRenovada.Fondo;
                 e.Graphics.Clear(color);
                 EstiloModerno.Suave(e.Graphics);
                 EstiloModerno.Rellenar(e.Graphics,
                     new System.Drawing.RectangleF(0.5f, 0.5f, p.Width - 1.5f, p.Height - 1.5f),
-                    EstiloModerno.S(10), _superficieR, Rn.Borde);
+                    EstiloModerno.S(10), _superficieR, PaletaRenovada.Borde);
             };
             // The rounded shape depends on the size, so a resize must repaint the whole card.
             p.Resize += (o, e) => p.Invalidate();
@@ -83,7 +83,7 @@ namespace Apuesta.Taquilla.UI
             // Verde dólar en dólares; blanca en las demás divisas.
             var dolar = usd ? EstiloModerno.VerdeDolar : Color.White;
             // El texto de las jugadas se queda oscuro en ambas divisas.
-            lvJugadas.ForeColor = Rn.Texto;
+            lvJugadas.ForeColor = PaletaRenovada.Texto;
             // Nothing to recolour when the surface and the list already have the target colour;
             // the text colour above is still applied.
             if (dolar == _superficieR && lvJugadas.BackColor == dolar) return;
@@ -105,8 +105,8 @@ namespace Apuesta.Taquilla.UI
             if (!_renovado) return;
             Color txt = lvJugadas.BackColor;
             // Even rows take the list background and odd rows a shade: on white, rows 0,1,2 get
-            // White, Rn.Alterna, White; on any other background Rn.AlternaDolar is the shade.
-            Color alt = txt == Color.White ? Rn.Alterna : Rn.AlternaDolar;
+            // White, PaletaRenovada.Alterna, White; on any other background PaletaRenovada.AlternaDolar is the shade.
+            Color alt = txt == Color.White ? PaletaRenovada.Alterna : PaletaRenovada.AlternaDolar;
             for (int i = 0; i < lvJugadas.Items.Count; i++)
                 lvJugadas.Items[i].BackColor = i % 2 == 0 ? txt : alt;
         }
@@ -127,31 +127,31 @@ namespace Apuesta.Taquilla.UI
         private void AplicarClasicoRenovado()
         {
             SuspendLayout();
-            BackColor = Rn.Fondo;
+            BackColor = PaletaRenovada.Fondo;
             tlpPrincipal.Padding = new Padding(EstiloModerno.S(5));
             // MenuClasicoRenovado styles bar items by Tag: a gold pill and an outlined box.
             menu.Renderer = new MenuClasicoRenovado();
             mnuTripleta.Tag = "dorado";
             mnuCerrarSesion.Tag = "borde";
-            pnlInferior.BackColor = lblImprimiendo.BackColor = Rn.Marino;
-            lblFecha.BackColor = lblHora.BackColor = Rn.MarinoOscuro;
+            pnlInferior.BackColor = lblImprimiendo.BackColor = PaletaRenovada.Marino;
+            lblFecha.BackColor = lblHora.BackColor = PaletaRenovada.MarinoOscuro;
 
             // Divisas y pestañas: selectores segmentados en lugar de tabDivisas (tabTipos nunca se muestra).
             tabDivisas.Visible = false;
             segDivisasR = new Segmentado { Dock = DockStyle.Top, Height = EstiloModerno.S(36) };
-            segDivisasR.ColorDe = i => _cat != null && i >= 0 && i < _cat.Divisas.Count ? Catalogo.ColorDivisa(_cat.Divisas[i]) : Rn.Marino;
+            segDivisasR.ColorDe = i => _cat != null && i >= 0 && i < _cat.Divisas.Count ? Catalogo.ColorDivisa(_cat.Divisas[i]) : PaletaRenovada.Marino;
             // ElegirDivisaM reads no modern control: it confirms, syncs tabDivisas and calls CambiarDivisa.
             segDivisasR.Elegido += ElegirDivisaM;
             // Starts hidden: before the form is shown Visible reads false, and RenovadoRefrescar
             // only writes it when it differs.
-            segTiposR = new Segmentado { Dock = DockStyle.Top, Height = EstiloModerno.S(34), ColorDe = i => Rn.Marino, Visible = false };
+            segTiposR = new Segmentado { Dock = DockStyle.Top, Height = EstiloModerno.S(34), ColorDe = i => PaletaRenovada.Marino, Visible = false };
             segTiposR.Elegido += i => ElegirPestana(segTiposR, i);
             pnlEspacioTiposR = new Panel { Dock = DockStyle.Top, Height = EstiloModerno.S(6), Visible = false };
             // Docking starts from the last child added: currency on top, then the spacer and the types.
             pnlSorteos.Controls.AddRange(new Control[] { segTiposR, pnlEspacioTiposR, segDivisasR });
 
             // The labels were white on coloured strips; on the cards they are dark.
-            lblSorteos.ForeColor = lblSeleccionados.ForeColor = lblNumero.ForeColor = lblMonto.ForeColor = chkPermuta.ForeColor = Rn.Texto;
+            lblSorteos.ForeColor = lblSeleccionados.ForeColor = lblNumero.ForeColor = lblMonto.ForeColor = chkPermuta.ForeColor = PaletaRenovada.Texto;
             lstSorteos.BorderStyle = lstSeleccionados.BorderStyle = BorderStyle.None;
             lvJugadas.BorderStyle = BorderStyle.None;
             Tarjeta(pnlSorteos, EstiloModerno.S(8));
@@ -159,7 +159,7 @@ namespace Apuesta.Taquilla.UI
             Tarjeta(pnlEntrada, 0);
 
             // Seleccionados: etiqueta y lista en una tarjeta que ocupa las dos primeras filas del centro.
-            tarSeleccionadosR = new PanelRedondo { Dock = DockStyle.Fill, Margin = Padding.Empty, Padding = new Padding(EstiloModerno.S(8)), Borde = Rn.Borde };
+            tarSeleccionadosR = new PanelRedondo { Dock = DockStyle.Fill, Margin = Padding.Empty, Padding = new Padding(EstiloModerno.S(8)), Borde = PaletaRenovada.Borde };
             lblSeleccionados.Dock = DockStyle.Top;
             tarSeleccionadosR.Controls.AddRange(new Control[] { lstSeleccionados, lblSeleccionados });
             tlpCentro.Controls.Add(tarSeleccionadosR, 0, 0);
@@ -176,11 +176,11 @@ namespace Apuesta.Taquilla.UI
                 var b = new Button
                 {
                     Text = texto, TabStop = false, FlatStyle = FlatStyle.Flat, Cursor = Cursors.Hand,
-                    BackColor = Color.White, ForeColor = Rn.Texto, Font = EstiloModerno.F(9.75f, FontStyle.Bold),
+                    BackColor = Color.White, ForeColor = PaletaRenovada.Texto, Font = EstiloModerno.F(9.75f, FontStyle.Bold),
                     Image = ImageStore.Miniatura(imagen, ImageStore.Get(imagen), EstiloModerno.S(18)),
                     TextImageRelation = TextImageRelation.ImageBeforeText,
                 };
-                b.FlatAppearance.BorderColor = Rn.BordeCampo;
+                b.FlatAppearance.BorderColor = PaletaRenovada.BordeCampo;
                 // Focus goes back to the number first, so Enter never repeats the button and a
                 // dialog opened by the handler returns to the number box.
                 b.Click += (o, a) => txtNumero.Focus();
@@ -192,8 +192,8 @@ namespace Apuesta.Taquilla.UI
             btnQuitarR = Boton("Quitar", ImageStore.QuitarFila, Quitar_Click);
             btnLimpiarR = Boton("Limpiar", ImageStore.Papelera, Limpiar_Click);
             btnImprimirR = Boton("Imprimir (F12)", ImageStore.Imprimir, Imprimir_Click);
-            btnImprimirR.BackColor = btnImprimirR.FlatAppearance.BorderColor = Rn.Dorado;
-            btnImprimirR.ForeColor = Rn.TextoDorado;
+            btnImprimirR.BackColor = btnImprimirR.FlatAppearance.BorderColor = PaletaRenovada.Dorado;
+            btnImprimirR.ForeColor = PaletaRenovada.TextoDorado;
             int m = EstiloModerno.S(8), alto = EstiloModerno.S(40);
             Tarjeta(pnlDerecho, m);
             // The docked list and summary stop above the button row, which is placed by hand.

@@ -49,7 +49,7 @@ namespace Apuesta.Taquilla.UI
         /// inside the queued callback.
         /// </summary>
         bool _sesionInvalidaMostrada;
-        int _indiceDivisaAnterior;
+        int _indiceDivisaActual;
         /// <summary>
         /// Plays for the current currency only; CambiarDivisa clears them, and MostrarCupo
         /// subtracts their amounts from the limits.
@@ -196,7 +196,7 @@ namespace Apuesta.Taquilla.UI
         readonly List<string> _elegidasM = new List<string>();
         string _textoSorteo = string.Empty;
         readonly List<BotonModerno> _rapidosM = new List<BotonModerno>();
-        readonly List<BotonBarra> _lateralM = new List<BotonBarra>();
+        readonly List<BotonBarra> _botonesBarraM = new List<BotonBarra>();
 
         bool _renovado;
         Segmentado segDivisasR;
@@ -489,7 +489,7 @@ namespace Apuesta.Taquilla.UI
         {
             // An out-of-range index is ignored and leaves all state as it was.
             if (indice < 0 || indice >= _cat.Divisas.Count) return;
-            _indiceDivisaAnterior = indice;
+            _indiceDivisaActual = indice;
             _divisa = _cat.Divisas[indice];
             lblMonto.Text = "Monto " + _divisa.Simbolo;
             colMonto.Text = "Monto " + _divisa.Simbolo;

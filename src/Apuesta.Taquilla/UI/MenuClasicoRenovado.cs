@@ -27,7 +27,7 @@ namespace Apuesta.Taquilla.UI
         protected override void OnRenderToolStripBackground(ToolStripRenderEventArgs e)
         {
             if (e.ToolStrip is MenuStrip)
-                using (var pincel = new SolidBrush(Rn.Marino))
+                using (var pincel = new SolidBrush(PaletaRenovada.Marino))
                     e.Graphics.FillRectangle(pincel, new Rectangle(Point.Empty, e.ToolStrip.Size));
             else
                 e.Graphics.Clear(Color.White);
@@ -38,7 +38,7 @@ namespace Apuesta.Taquilla.UI
             // The bar has no border. Dropdowns get a one-pixel outline sized Width-1 by Height-1,
             // so its right and bottom edges fall inside the strip.
             if (e.ToolStrip is MenuStrip) return;
-            using (var lapiz = new Pen(Rn.Borde))
+            using (var lapiz = new Pen(PaletaRenovada.Borde))
                 e.Graphics.DrawRectangle(lapiz, new Rectangle(0, 0, e.ToolStrip.Width - 1, e.ToolStrip.Height - 1));
         }
 
@@ -59,32 +59,32 @@ namespace Apuesta.Taquilla.UI
                 // A gold item's corner radius is half its height, which makes it a pill; hovering
                 // or pressing lightens it.
                 if (rol == "dorado")
-                    EstiloModerno.Rellenar(e.Graphics, r, r.Height / 2f, resaltado ? Rn.DoradoClaro : Rn.Dorado, null);
+                    EstiloModerno.Rellenar(e.Graphics, r, r.Height / 2f, resaltado ? PaletaRenovada.DoradoClaro : PaletaRenovada.Dorado, null);
                 else if (rol == "borde")
-                    EstiloModerno.Rellenar(e.Graphics, r, EstiloModerno.S(6), resaltado ? Rn.MarinoClaro : Rn.Marino, Rn.BordeBarra);
+                    EstiloModerno.Rellenar(e.Graphics, r, EstiloModerno.S(6), resaltado ? PaletaRenovada.MarinoClaro : PaletaRenovada.Marino, PaletaRenovada.BordeBarra);
                 else if (resaltado)
-                    EstiloModerno.Rellenar(e.Graphics, r, EstiloModerno.S(6), Rn.MarinoClaro, null);
+                    EstiloModerno.Rellenar(e.Graphics, r, EstiloModerno.S(6), PaletaRenovada.MarinoClaro, null);
                 return;
             }
             // In dropdowns only a selected, enabled item gets a background, drawn as an inset
             // rounded row.
             if (!item.Selected || !item.Enabled) return;
             var fila = new RectangleF(EstiloModerno.S(4), 1, item.Width - EstiloModerno.S(8), item.Height - 2);
-            EstiloModerno.Rellenar(e.Graphics, fila, EstiloModerno.S(6), Rn.Suave, null);
+            EstiloModerno.Rellenar(e.Graphics, fila, EstiloModerno.S(6), PaletaRenovada.Suave, null);
         }
 
         protected override void OnRenderItemText(ToolStripItemTextRenderEventArgs e)
         {
             // On the bar the text is dark on gold items and white on all others.
             if (EnBarra(e.Item))
-                e.TextColor = e.Item.Tag as string == "dorado" ? Rn.TextoDorado : Color.White;
+                e.TextColor = e.Item.Tag as string == "dorado" ? PaletaRenovada.TextoDorado : Color.White;
             else
             {
                 // El texto alineado a la derecha y los atajos de teclado se pintan como secundarios.
                 bool derecha = e.TextFormat.HasFlag(TextFormatFlags.Right)
                     || (e.Item is ToolStripMenuItem mi && e.Text == mi.ShortcutKeyDisplayString);
                 // Disabled text is the same light grey whatever its alignment.
-                e.TextColor = !e.Item.Enabled ? Color.FromArgb(160, 170, 182) : derecha ? Rn.Gris : Rn.Texto;
+                e.TextColor = !e.Item.Enabled ? Color.FromArgb(160, 170, 182) : derecha ? PaletaRenovada.Gris : PaletaRenovada.Texto;
             }
             base.OnRenderItemText(e);
         }
@@ -92,7 +92,7 @@ namespace Apuesta.Taquilla.UI
         protected override void OnRenderArrow(ToolStripArrowRenderEventArgs e)
         {
             // En la barra la flecha va en blanco; en los desplegables, en gris.
-            e.ArrowColor = EnBarra(e.Item) ? Color.White : Rn.Gris;
+            e.ArrowColor = EnBarra(e.Item) ? Color.White : PaletaRenovada.Gris;
             base.OnRenderArrow(e);
         }
 
@@ -101,7 +101,7 @@ namespace Apuesta.Taquilla.UI
             // One line across the middle of the item's height, inset EstiloModerno.S(10) at each
             // end.
             int mitad = e.Item.Height / 2;
-            using (var lapiz = new Pen(Rn.Borde))
+            using (var lapiz = new Pen(PaletaRenovada.Borde))
                 e.Graphics.DrawLine(lapiz, EstiloModerno.S(10), mitad, e.Item.Width - EstiloModerno.S(10), mitad);
         }
     }
@@ -112,14 +112,14 @@ namespace Apuesta.Taquilla.UI
         public override Color ImageMarginGradientBegin => Color.White;
         public override Color ImageMarginGradientMiddle => Color.White;
         public override Color ImageMarginGradientEnd => Color.White;
-        public override Color MenuBorder => Rn.Borde;
-        public override Color MenuItemBorder => Rn.Suave;
-        public override Color MenuItemSelected => Rn.Suave;
-        public override Color CheckBackground => Rn.Suave;
-        public override Color CheckSelectedBackground => Rn.Borde;
-        public override Color CheckPressedBackground => Rn.Borde;
-        public override Color ButtonSelectedBorder => Rn.Marino;
-        public override Color SeparatorDark => Rn.Borde;
+        public override Color MenuBorder => PaletaRenovada.Borde;
+        public override Color MenuItemBorder => PaletaRenovada.Suave;
+        public override Color MenuItemSelected => PaletaRenovada.Suave;
+        public override Color CheckBackground => PaletaRenovada.Suave;
+        public override Color CheckSelectedBackground => PaletaRenovada.Borde;
+        public override Color CheckPressedBackground => PaletaRenovada.Borde;
+        public override Color ButtonSelectedBorder => PaletaRenovada.Marino;
+        public override Color SeparatorDark => PaletaRenovada.Borde;
         public override Color SeparatorLight => Color.White;
     }
 }

@@ -10,7 +10,7 @@ using System.Drawing;
 namespace Apuesta.Taquilla.UI
 {
     /// <summary>Interfaz renovada: paleta de colores.</summary>
-    internal static class Rn
+    internal static class PaletaRenovada
     {
         public static readonly Color Marino = Color.FromArgb(23, 50, 77);
         public static readonly Color MarinoClaro = Color.FromArgb(38, 70, 104);
