@@ -371,7 +371,7 @@ public static class ReglasNumero
         return EsLetra(numero) ? 1000 + numero![0] : int.MaxValue;
     }
 
-    // Compara si dos colecciones contienen exactamente el mismo conjunto de números (W-09): sin duplicados ni faltantes.
+    // Compara si dos colecciones contienen exactamente el mismo conjunto de números: sin duplicados ni faltantes.
     public static bool SonMismosNumeros(IEnumerable<string> a, IEnumerable<string> b)
         => a.OrderBy(x => x).SequenceEqual(b.OrderBy(x => x));
 }

@@ -15,7 +15,7 @@ public class CrearTicketRequest
     public int DivisaId { get; set; }
     public bool AceptarAjustes { get; set; }
     public bool PermitirRepetido { get; set; }
-    // Idempotencia (W-06): el cliente genera un GUID por intento de venta; si la
+    // Idempotencia: el cliente genera un GUID por intento de venta; si la
     // respuesta se pierde y reintenta con la misma clave, el servidor devuelve el
     // ticket ya creado en vez de crear uno duplicado.
     public Guid IdempotencyKey { get; set; }

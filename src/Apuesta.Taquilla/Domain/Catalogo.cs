@@ -59,11 +59,11 @@ namespace Apuesta.Taquilla.Domain
             return j?.Configuraciones.FirstOrDefault(c => c.DivisaId == divisaId);
         }
 
-        /// <summary>Tripleta: tiene un juego base o su tipo es tripleta (SRS-TAQ-001 RF-039/040).</summary>
+        /// <summary>Tripleta: tiene un juego base o su tipo es tripleta.</summary>
         public static bool EsTripleta(JuegoDto j) =>
-            j != null && (j.JuegoBaseId.HasValue || j.TipoSlug == "tripleta");
+            j != null && (j.JuegoBaseId.HasValue || j.TipoSlug == TipoJuegoSlug.Tripleta);
 
-        /// <summary>Letras comodín del juego (SRS-TAQ-001 RF-001, RF-018).</summary>
+        /// <summary>Letras comodín del juego.</summary>
         public static IEnumerable<NumeroEspecialDto> Especiales(JuegoDto juego) =>
             juego?.Especiales ?? Enumerable.Empty<NumeroEspecialDto>();
 
@@ -86,7 +86,7 @@ namespace Apuesta.Taquilla.Domain
             Sesion.Juegos.SelectMany(LetrasComodin).Distinct();
 
         /// <summary>
-        /// Normaliza un número según el tipo del juego (SRS-TAQ-001 RF-017): fijo, terminal o triple.
+        /// Normaliza un número según el tipo del juego: fijo, terminal o triple.
         /// Devuelve null si el número no es válido para ese tipo.
         /// </summary>
         public string NormalizarNumero(JuegoDto juego, string entrada)
@@ -113,7 +113,7 @@ namespace Apuesta.Taquilla.Domain
         }
 
         /// <summary>
-        /// Pestaña en la que se agrupa un juego en el árbol de ventas (SUG-018). Es la
+        /// Pestaña en la que se agrupa un juego en el árbol de ventas. Es la
         /// pestaña de su tipo de numeración o, si no la trae, "Sorteos".
         /// </summary>
         public string Pestana(JuegoDto juego)
@@ -126,7 +126,7 @@ namespace Apuesta.Taquilla.Domain
 
         /// <summary>
         /// Pestañas del árbol de ventas para una divisa, ordenadas por la menor posición de sus
-        /// juegos (SUG-018).
+        /// juegos.
         /// </summary>
         public List<string> Pestanas(int divisaId) =>
             JuegosSorteo(divisaId).GroupBy(Pestana)
@@ -137,7 +137,7 @@ namespace Apuesta.Taquilla.Domain
         public bool EsTriple(JuegoDto juego) => TipoNumeracion(juego)?.EsTriple ?? false;
 
         /// <summary>
-        /// Nombre de la figura de un número (SUG-011): el del número especial del juego si lo
+        /// Nombre de la figura de un número: el del número especial del juego si lo
         /// trae y, si no, el de la numeración del juego o la tabla de figuras.
         /// </summary>
         public string NombreFigura(JuegoDto juego, string numero)
@@ -145,14 +145,14 @@ namespace Apuesta.Taquilla.Domain
             // A non-empty name on the game's special number wins. Otherwise Figuras.Nombre tries
             // the type's own figure and then the fixed table, returning an empty string when
             // neither has the number.
-            string clave = Especial(juego, numero)?.Nombre;
-            if (!string.IsNullOrEmpty(clave)) return clave;
+            string nombreEspecial = Especial(juego, numero)?.Nombre;
+            if (!string.IsNullOrEmpty(nombreEspecial)) return nombreEspecial;
             return Figuras.Nombre(numero, TipoNumeracion(juego));
         }
 
         /// <summary>
-        /// Juegos de sorteo con configuración para la divisa, por posición y nombre
-        /// (SUG-013). Las tripletas no son un juego de sorteo.
+        /// Juegos de sorteo con configuración para la divisa, por posición y nombre.
+        /// Las tripletas no son un juego de sorteo.
         /// </summary>
         public IEnumerable<JuegoDto> JuegosSorteo(int divisaId) =>
             Sesion.Juegos.Where(j => !EsTripleta(j)
@@ -160,18 +160,18 @@ namespace Apuesta.Taquilla.Domain
                 .OrderBy(j => j.Posicion).ThenBy(j => j.Nombre);
 
         /// <summary>
-        /// Tripletas que esta taquilla puede operar en la divisa, por posición y nombre (SUG-014).
+        /// Tripletas que esta taquilla puede operar en la divisa, por posición y nombre.
         /// Solo entran las que tienen configuración para esa divisa.
         /// </summary>
         public IEnumerable<JuegoDto> Tripletas(int divisaId) =>
             Sesion.Juegos.Where(j => EsTripleta(j) && j.Configuraciones.Any(c => c.DivisaId == divisaId))
                 .OrderBy(j => j.Posicion).ThenBy(j => j.Nombre);
 
-        /// <summary>El catálogo trae alguna tripleta, haya venta o no (SUG-014).</summary>
+        /// <summary>El catálogo trae alguna tripleta, haya venta o no.</summary>
         public bool HayTripletas => Sesion.Juegos.Any(EsTripleta);
 
         /// <summary>Sorteos abiertos de los juegos de sorteo de la divisa, por posición del juego,
-        /// fecha y nombre (SUG-013).</summary>
+        /// fecha y nombre.</summary>
         public IEnumerable<SorteoVenta> SorteosAbiertos(int divisaId) =>
             JuegosSorteo(divisaId).SelectMany(j => j.Sorteos.Select(s => new SorteoVenta { Juego = j, Sorteo = s }))
                 .Where(sv => sv.EstaAbierto)
@@ -197,7 +197,7 @@ namespace Apuesta.Taquilla.Domain
         static readonly CultureInfo Cultura = CultureInfo.GetCultureInfo("es-ES");
 
         /// <summary>
-        /// La hora del sorteo, de 24 horas, en texto de 12 y sin segundos (SRS-TAQ-001 RF-043).
+        /// La hora del sorteo, de 24 horas, en texto de 12 y sin segundos.
         /// </summary>
         public static string HoraBonita(string hhmm)
         {
@@ -224,7 +224,7 @@ namespace Apuesta.Taquilla.Domain
                 : fechaHora.ToString("dd/MM", CultureInfo.InvariantCulture) + " " + hora;
         }
 
-        /// <summary>La ventana de una tripleta. Si cabe en el día del ticket, sin fechas (SUG-015).</summary>
+        /// <summary>La ventana de una tripleta. Si cabe en el día del ticket, sin fechas.</summary>
         public static string VentanaTripleta(TicketJugadaDto j, DateTime fechaTicket)
         {
             DateTime desde = j.FechaSorteo.Date;
@@ -268,7 +268,7 @@ namespace Apuesta.Taquilla.Domain
         /// </summary>
         public static string Monto(decimal m, DivisaDto d) => Monto(m) + " " + (d?.Simbolo ?? string.Empty);
 
-        /// <summary>El bolívar no admite decimales en ningún monto (SRS-TAQ-001 RF-014).</summary>
+        /// <summary>El bolívar no admite decimales en ningún monto.</summary>
         public static bool EsBolivar(DivisaDto d) => EsBolivar(d?.Codigo, d?.Simbolo);
 
         /// <summary>Misma regla sobre un código y un símbolo sueltos, para las pantallas que ya no lo traen todo.</summary>

@@ -13,7 +13,7 @@ using Apuesta.Contracts;
 
 namespace Apuesta.Taquilla.Domain
 {
-    /// <summary>Las figuras del juego de los animales (SUG-011).</summary>
+    /// <summary>Las figuras del juego de los animales.</summary>
     public static class Figuras
     {
         /// <summary>
@@ -60,7 +60,7 @@ namespace Apuesta.Taquilla.Domain
 
         /// <summary>
         /// Nombre de la figura de un número: la figura propia de la numeración cuando la trae y,
-        /// si no, la tabla del SRS (SUG-011, SUG-203).
+        /// si no, la tabla fija.
         /// </summary>
         public static string Nombre(string numero, TipoJuegoDto tipo)
         {
@@ -72,7 +72,7 @@ namespace Apuesta.Taquilla.Domain
 
         /// <summary>
         /// El número de la tabla que corresponde a un nombre de figura. Se comparan sin tildes ni
-        /// mayúsculas, para que "Vaca " y "VACA" o "Águila" y "AGUILA" sean el mismo (SUG-011).
+        /// mayúsculas, para que "Vaca " y "VACA" o "Águila" y "AGUILA" sean el mismo.
         /// </summary>
         public static string NumeroDeSiempre(string nombre)
         {
@@ -86,7 +86,7 @@ namespace Apuesta.Taquilla.Domain
             return null;
         }
 
-        /// <summary>Si la numeración trae nombre propio para el número (SUG-108).</summary>
+        /// <summary>Si la numeración trae nombre propio para el número.</summary>
         public static bool EsPropia(string numero, TipoJuegoDto tipo) => Propia(numero, tipo) != null;
 
         static FiguraTipoDto Propia(string numero, TipoJuegoDto tipo)
@@ -100,7 +100,7 @@ namespace Apuesta.Taquilla.Domain
 
         /// <summary>
         /// Abreviatura de una figura: el nombre sin tildes, en mayúsculas y cortado a los primeros
-        /// caracteres (SUG-011). Así SANTA CLARA queda SANT y ÁGUILA queda AGUI.
+        /// caracteres. Así SANTA CLARA queda SANT y ÁGUILA queda AGUI.
         /// </summary>
         public static string Abreviado(string numero, int largo = 4) => Abreviar(Nombre(numero), largo);
         public static string Abreviar(string nombre, int largo = 4)

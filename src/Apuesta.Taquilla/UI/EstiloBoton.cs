@@ -3,6 +3,6 @@ using System.Windows.Forms;
 
 namespace Apuesta.Taquilla.UI
 {
-    /// <summary>Estilo del botón del encabezado (SRS-TAQ-001 RF-044): cómo pesa la acción.</summary>
+    /// <summary>Estilo del botón del encabezado: cómo pesa la acción.</summary>
     internal enum EstiloBoton { Dorado, Contorno, Suave, Principal = Dorado }
 }
