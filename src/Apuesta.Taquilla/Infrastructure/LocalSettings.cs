@@ -168,13 +168,13 @@ namespace Apuesta.Taquilla.Infrastructure
         {
             get
             {
-                if (!int.TryParse(LeerTexto("TamanoLetra"), out var v)) return 1;
+                if (!int.TryParse(LeerTexto("TamanoLetra"), out var v)) return LetraNormal;
                 // Values above 2 clamp to 2, but negative or missing values become 1 (normal), not
                 // 0; for example 5 reads as 2 and -3 reads as 1.
-                return v > 2 ? 2 : v < 0 ? 1 : v;
+                return v > LetraGrande ? LetraGrande : v < LetraPequena ? LetraNormal : v;
             }
             // The setter clamps to 0..2 before storing.
-            set => Escribir("TamanoLetra", Math.Max(0, Math.Min(2, value)).ToString());
+            set => Escribir("TamanoLetra", Math.Max(LetraPequena, Math.Min(LetraGrande, value)).ToString());
         }
 
         public bool Negrita { get => LeerTexto("Negrita") == "1"; set => Escribir("Negrita", value ? "1" : "0"); }
@@ -182,11 +182,11 @@ namespace Apuesta.Taquilla.Infrastructure
         /// <summary>
         /// 0 maps to 42 characters, 2 to 48, and any other value to 32.
         /// </summary>
-        public static int CaracteresPorLetra(int tamano) => tamano == 0 ? 42 : tamano == 2 ? 48 : 32;
+        public static int CaracteresPorLetra(int tamano) => tamano == LetraPequena ? 42 : tamano == LetraGrande ? 48 : 32;
         /// <summary>
         /// The normal size uses 2 columns; every other size uses 3.
         /// </summary>
-        public static int ColumnasPorLetra(int tamano) => tamano == 1 ? 2 : 3;
+        public static int ColumnasPorLetra(int tamano) => tamano == LetraNormal ? 2 : 3;
 
         /// <summary>Preguntar si imprimir el ticket tras aceptarlo (solo con impresora configurada).</summary>
         public bool VisualizarTicket { get => LeerTexto("VisualizarTicket") == "1"; set => Escribir("VisualizarTicket", value ? "1" : "0"); }

@@ -43,8 +43,8 @@ public static class PrinterService
         // cases for graphic printing.
         switch (tamano)
         {
-            case 0: return Esc + "M" + '\x01';        // FONT B
-            case 2: return Esc + "!" + '\x10';        // Doble alto
+            case LocalSettings.LetraPequena: return Esc + "M" + '\x01';        // FONT B
+            case LocalSettings.LetraGrande: return Esc + "!" + '\x10';        // Doble alto
             default: return Esc + "!" + '\x00';       // FONT A normal
         }
     }
@@ -54,8 +54,8 @@ public static class PrinterService
     {
         switch (tamano)
         {
-            case 0: return 7f;
-            case 2: return 11f;
+            case LocalSettings.LetraPequena: return 7f;
+            case LocalSettings.LetraGrande: return 11f;
             default: return 9f;
         }
     }
@@ -109,7 +109,7 @@ public static class PrinterService
             ticket.Append(ComandoLetra(ajustes.TamanoLetra));
             // Los marcadores de estilo se convierten en comandos de la impresora: negrita real.
             string conEstilo = ajustes.Negrita
-                ? texto.Replace('\u0002'.ToString(), Esc + "E\x01").Replace('\u0003'.ToString(), Esc + "E\x00")
+                ? texto.Replace(TicketBuilder.InicioNegrita.ToString(), Esc + "E\x01").Replace(TicketBuilder.FinNegrita.ToString(), Esc + "E\x00")
                 : TicketBuilder.SinMarcas(texto);
             ticket.Append(ajustes.QuitarAcentos ? Figuras.SinAcentos(conEstilo) : conEstilo);
             // Feed lines before the cut: LineasFinal clamped at zero plus 3 for CorteEpson or 1
@@ -157,7 +157,7 @@ public static class PrinterService
             using (var buscador = new ManagementObjectSearcher("SELECT PortName FROM Win32_Printer WHERE Name = '" + nombre + "'"))
             using (ManagementObjectCollection resultados = buscador.Get())
                 foreach (ManagementBaseObject resultado in resultados)
-                    return Convert.ToString(((ManagementObject)resultado)["PortName"]);
+                    return Convert.ToString(resultado["PortName"]);
         }
         catch (Exception)
         {

@@ -4,6 +4,7 @@
  * Partir, while Extremos, DosColumnas and Columnas truncate to fit instead. Texto can be read at
  * any point.
  */
+using System;
 using System.Collections.Generic;
 using System.Text;
 using Apuesta.Taquilla.Domain;
@@ -25,7 +26,7 @@ namespace Apuesta.Taquilla.Printing
         public TicketBuilder(int ancho)
         {
             // The width is floored at 24, so new TicketBuilder(10) lays out 24 columns.
-            Ancho = System.Math.Max(24, ancho);
+            Ancho = Math.Max(24, ancho);
         }
 
         public TicketBuilder Linea(char c = '-') { _sb.AppendLine(new string(c, Ancho)); return this; }
@@ -63,7 +64,7 @@ namespace Apuesta.Taquilla.Printing
                 // Integer division puts the odd leftover on the right, which is never padded. With
                 // Ancho 32 and 7 characters, pad is 12.
                 int pad = (Ancho - l.Length) / 2;
-                _sb.AppendLine(new string(' ', System.Math.Max(0, pad)) + InicioNegrita + l + FinNegrita);
+                _sb.AppendLine(new string(' ', Math.Max(0, pad)) + InicioNegrita + l + FinNegrita);
             }
             return this;
         }
@@ -73,7 +74,7 @@ namespace Apuesta.Taquilla.Printing
             foreach (var l in Partir(texto))
             {
                 int pad = (Ancho - l.Length) / 2;
-                _sb.AppendLine(new string(' ', System.Math.Max(0, pad)) + l);
+                _sb.AppendLine(new string(' ', Math.Max(0, pad)) + l);
             }
             return this;
         }
@@ -87,11 +88,11 @@ namespace Apuesta.Taquilla.Printing
             // them. With Ancho 24 and a 10-character right side, the left side keeps 13
             // characters.
             if (derecha.Length > Ancho) derecha = derecha.Substring(0, Ancho);
-            int maxIzq = System.Math.Max(0, Ancho - derecha.Length - 1);
+            int maxIzq = Math.Max(0, Ancho - derecha.Length - 1);
             if (izquierda.Length > maxIzq) izquierda = izquierda.Substring(0, maxIzq);
 
             int espacios = Ancho - izquierda.Length - derecha.Length;
-            _sb.AppendLine(izquierda + new string(' ', System.Math.Max(1, espacios)) + derecha);
+            _sb.AppendLine(izquierda + new string(' ', Math.Max(1, espacios)) + derecha);
             return this;
         }
 
@@ -102,21 +103,21 @@ namespace Apuesta.Taquilla.Printing
             return Extremos(etiqueta, Catalogo.Monto(monto) + (simbolo ?? string.Empty));
         }
 
-        public TicketBuilder DosColumnas(string a, string b)
+        public TicketBuilder DosColumnas(string izquierda, string derecha)
         {
-            // With Ancho 25, col is 12. a keeps 11 characters padded to 12, b gets 13, and TrimEnd
-            // drops the padding when b is empty.
+            // With Ancho 25, col is 12. izquierda keeps 11 characters padded to 12, derecha gets 13,
+            // and TrimEnd drops the padding when derecha is empty.
             int col = Ancho / 2;
-            a = a ?? string.Empty; b = b ?? string.Empty;
-            if (a.Length > col - 1) a = a.Substring(0, col - 1);
-            if (b.Length > Ancho - col) b = b.Substring(0, Ancho - col);
-            _sb.AppendLine((a.PadRight(col) + b).TrimEnd());
+            izquierda = izquierda ?? string.Empty; derecha = derecha ?? string.Empty;
+            if (izquierda.Length > col - 1) izquierda = izquierda.Substring(0, col - 1);
+            if (derecha.Length > Ancho - col) derecha = derecha.Substring(0, Ancho - col);
+            _sb.AppendLine((izquierda.PadRight(col) + derecha).TrimEnd());
             return this;
         }
 
         public TicketBuilder Columnas(IList<string> items, int columnas)
         {
-            columnas = System.Math.Max(1, columnas);
+            columnas = Math.Max(1, columnas);
             int col = Ancho / columnas;
             for (int i = 0; i < items.Count; i += columnas)
             {
@@ -146,7 +147,7 @@ namespace Apuesta.Taquilla.Printing
             if (texto.Length == 0) { yield return string.Empty; yield break; }
             // Lines are cut every Ancho characters, even in the middle of a word.
             for (int i = 0; i < texto.Length; i += Ancho)
-                yield return texto.Substring(i, System.Math.Min(Ancho, texto.Length - i));
+                yield return texto.Substring(i, Math.Min(Ancho, texto.Length - i));
         }
     }
 }

@@ -147,7 +147,7 @@ namespace Apuesta.Taquilla.Printing
         public static string ResumenVentas(ReporteVentasDto r, DivisaDto divisa, bool detallado,
             Catalogo cat, DateTime ahora)
         {
-            string s = divisa?.Simbolo ?? string.Empty;
+            string simbolo = divisa?.Simbolo ?? string.Empty;
             TicketBuilder t = PrinterService.NuevoTicket();
             Encabezado(t, cat);
             t.Centro(detallado ? "REPORTE DE VENTAS" : "RESUMEN DE VENTAS");
@@ -157,37 +157,37 @@ namespace Apuesta.Taquilla.Printing
             // totals.
             if (detallado)
             {
-                Seccion(t, "VENTAS", r.Items, i => i.Venta, s);
-                Seccion(t, "COMISION", r.Items, i => i.Comision, s);
-                Seccion(t, "PREMIOS", r.Items, i => i.Premio, s);
-                Seccion(t, "PAGADO", r.Items, i => i.Pagado, s);
+                Seccion(t, "VENTAS", r.Items, i => i.Venta, simbolo);
+                Seccion(t, "COMISION", r.Items, i => i.Comision, simbolo);
+                Seccion(t, "PREMIOS", r.Items, i => i.Premio, simbolo);
+                Seccion(t, "PAGADO", r.Items, i => i.Pagado, simbolo);
             }
-            decimal vt = r.Items.Sum(i => i.Venta);
-            decimal ct = r.Items.Sum(i => i.Comision);
-            decimal pt = r.Items.Sum(i => i.Premio);
-            decimal paT = r.Items.Sum(i => i.Pagado);
+            decimal totalVentas = r.Items.Sum(i => i.Venta);
+            decimal totalComision = r.Items.Sum(i => i.Comision);
+            decimal totalPremios = r.Items.Sum(i => i.Premio);
+            decimal totalPagado = r.Items.Sum(i => i.Pagado);
             t.Linea('=');
-            t.Total("TOT. VENTAS:", vt, s);
-            t.Total("TOT. COMISION:", ct, s);
-            t.Total("TOT. PREMIOS:", pt, s);
+            t.Total("TOT. VENTAS:", totalVentas, simbolo);
+            t.Total("TOT. COMISION:", totalComision, simbolo);
+            t.Total("TOT. PREMIOS:", totalPremios, simbolo);
             t.Linea('=');
             // Net equals sales minus commission minus prizes: with 1000, 100 and 500 this prints
             // 400.
-            t.Total("TOT. NETO:", vt - ct - pt, s);
+            t.Total("TOT. NETO:", totalVentas - totalComision - totalPremios, simbolo);
             if (r.ParticipacionPct > 0)
             {
                 // The percentage is a fraction, so 0.1 prints as "10%". The participation amount
                 // comes from the report itself and is not recalculated here.
                 t.Total("PARTICIP. " + (r.ParticipacionPct * 100).ToString("0.##", CultureInfo.InvariantCulture)
-                    + "%:", r.Participacion, s);
+                    + "%:", r.Participacion, simbolo);
                 t.Linea('=');
-                t.Total("NETO FINAL:", vt - ct - pt - r.Participacion, s);
+                t.Total("NETO FINAL:", totalVentas - totalComision - totalPremios - r.Participacion, simbolo);
             }
             t.Vacia();
             t.Vacia();
-            t.Total("TOT. PAGADO:", paT, s);
+            t.Total("TOT. PAGADO:", totalPagado, simbolo);
             // The unpaid amount is never negative: with 500 in prizes and 600 paid it prints 0.
-            t.Total("POR PAGAR:", Math.Max(0m, pt - paT), s);
+            t.Total("POR PAGAR:", Math.Max(0m, totalPremios - totalPagado), simbolo);
             return t.Texto;
         }
 
@@ -208,7 +208,7 @@ namespace Apuesta.Taquilla.Printing
         public static string ListadoTickets(IList<ReporteTicketItemDto> lista, int? estado,
             DivisaDto divisa, Catalogo cat, DateTime desde, DateTime hasta, DateTime ahora)
         {
-            string s = divisa?.Simbolo ?? string.Empty;
+            string simbolo = divisa?.Simbolo ?? string.Empty;
             TicketBuilder t = PrinterService.NuevoTicket();
             Encabezado(t, cat);
             string titulo = estado.HasValue
@@ -219,23 +219,23 @@ namespace Apuesta.Taquilla.Printing
             t.Linea('-');
             foreach (ReporteTicketItemDto i in lista)
             {
-                string est = EstadoTicket.Nombre(i.Estado).ToUpperInvariant();
+                string nombreEstado = EstadoTicket.Nombre(i.Estado).ToUpperInvariant();
                 // The state name is cut to its first four letters to save width on the line.
-                string et = "No." + i.Control + " " + (est.Length > 4 ? est.Substring(0, 4) : est);
+                string etiqueta = "No." + i.Control + " " + (nombreEstado.Length > 4 ? nombreEstado.Substring(0, 4) : nombreEstado);
                 // Prize amounts are marked with asterisks, except on tickets in state -1.
-                if (i.Premio > 0 && i.Estado != -1) et += " *" + Corto(i.Premio) + "*";
-                t.Total(et, i.Total, s);
+                if (i.Premio > 0 && i.Estado != EstadoTicket.Anulado) etiqueta += " *" + Corto(i.Premio) + "*";
+                t.Total(etiqueta, i.Total, simbolo);
             }
             // Tickets in state -1 are left out of every total except T.ANULADOS, which adds up
             // only their sale totals.
-            List<ReporteTicketItemDto> validos = lista.Where(i => i.Estado != -1).ToList();
+            List<ReporteTicketItemDto> validos = lista.Where(i => i.Estado != EstadoTicket.Anulado).ToList();
             t.Linea('=');
-            t.Total("T.VENTAS:", validos.Sum(i => i.Total), s);
-            t.Total("T.PREMIOS:", validos.Sum(i => i.Premio), s);
+            t.Total("T.VENTAS:", validos.Sum(i => i.Total), simbolo);
+            t.Total("T.PREMIOS:", validos.Sum(i => i.Premio), simbolo);
             // Prizes in state 2 count as paid, while those in state 1 count as still to be paid.
-            t.Total("T.PAGADO:", validos.Where(i => i.Estado == 2).Sum(i => i.Premio), s);
-            t.Total("T.X PAGAR:", validos.Where(i => i.Estado == 1).Sum(i => i.Premio), s);
-            t.Total("T.ANULADOS:", lista.Where(i => i.Estado == -1).Sum(i => i.Total), s);
+            t.Total("T.PAGADO:", validos.Where(i => i.Estado == EstadoTicket.Pagado).Sum(i => i.Premio), simbolo);
+            t.Total("T.X PAGAR:", validos.Where(i => i.Estado == EstadoTicket.Ganador).Sum(i => i.Premio), simbolo);
+            t.Total("T.ANULADOS:", lista.Where(i => i.Estado == EstadoTicket.Anulado).Sum(i => i.Total), simbolo);
             return t.Texto;
         }
     }
