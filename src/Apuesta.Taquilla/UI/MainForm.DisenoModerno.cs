@@ -384,7 +384,7 @@ namespace Apuesta.Taquilla.UI
             int h = pnlCabeceraM.Height;
             int ancho = pnlCabeceraM.Width;
             int x = EstiloModerno.S(16);
-            var logo = ImageStore.Get("Apuesta_small_Ng");
+            var logo = ImageStore.Get(ImageStore.LogoPequeno);
             // With a logo, the brand text starts 10 after the fitted logo; without one it starts
             // at 16. Math.Max(1, …) keeps the fitting box height positive on a very short header.
             if (logo != null)
@@ -492,7 +492,7 @@ namespace Apuesta.Taquilla.UI
             EstiloModerno.Suave(g);
 
             int x = EstiloModerno.S(16);
-            var logo = ImageStore.Get("Apuesta_small_Ng");
+            var logo = ImageStore.Get(ImageStore.LogoPequeno);
             if (logo != null)
             {
                 var r = EstiloModerno.Ajustar(logo.Size, new Rectangle(x, EstiloModerno.S(6), EstiloModerno.S(66),
@@ -501,8 +501,7 @@ namespace Apuesta.Taquilla.UI
                 x = r.Right + EstiloModerno.S(10);
             }
             var fuenteMarca = EstiloModerno.F(17, FontStyle.Bold);
-            int xTexto = x;
-            TextRenderer.DrawText(g, "APUESTAS", fuenteMarca, new Point(xTexto, EstiloModerno.S(8)),
+            TextRenderer.DrawText(g, "APUESTAS", fuenteMarca, new Point(x, EstiloModerno.S(8)),
                 EstiloModerno.Oro, TextFormatFlags.NoPadding);
             TextRenderer.DrawText(g, "T A Q U I L L A", EstiloModerno.F(7.5f, FontStyle.Bold),
                 new Point(x + EstiloModerno.S(2), EstiloModerno.S(38)), EstiloModerno.Lila, TextFormatFlags.NoPadding);
@@ -534,10 +533,9 @@ namespace Apuesta.Taquilla.UI
         {
             // Pill width is 12 left padding, 16 for the dot or icon, 7 gap, the text capped at
             // 180, and 14 right padding. It must match ChipM or the buttons overlap the chip.
-            int ancho = EstiloModerno.S(12) + EstiloModerno.S(16) + EstiloModerno.S(7)
+            return EstiloModerno.S(12) + EstiloModerno.S(16) + EstiloModerno.S(7)
                       + Math.Min(EstiloModerno.Ancho(texto ?? string.Empty, EstiloModerno.F(9, FontStyle.Regular)), EstiloModerno.S(180))
                       + EstiloModerno.S(14);
-            return ancho;
         }
 
         /// <summary>Franja de información del pie del diseño moderno (taquilla, usuario e impresora),

@@ -450,7 +450,7 @@ namespace Apuesta.Taquilla.UI
             }
             else
             {
-                EstiloModerno.Rellenar(g, caja, EstiloModerno.S(8), Color.FromArgb(239, 232, 253));
+                EstiloModerno.Rellenar(g, caja, EstiloModerno.S(8), EstiloModerno.MoradoSuave);
                 EstiloModerno.Texto(g, j.Numero, EstiloModerno.F(j.Numero.Length > 2 ? 9.75f : 11.25f, FontStyle.Bold), caja, EstiloModerno.Morado, TextFormatFlags.HorizontalCenter);
             }
             string titulo = j.Numero;

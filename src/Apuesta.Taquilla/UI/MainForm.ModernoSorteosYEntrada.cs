@@ -456,13 +456,13 @@ namespace Apuesta.Taquilla.UI
             lblNumeroFigura.BringToFront();
 
             int left = _rectFiguraM.Right + EstiloModerno.S(18);
-            int texto = Math.Max(EstiloModerno.S(60), w - left - EstiloModerno.S(16));
+            int anchoTexto = Math.Max(EstiloModerno.S(60), w - left - EstiloModerno.S(16));
             // When the permutation box is visible, the figure name is shortened by its width plus
             // S(10), so the two never overlap.
-            int kpLimite = chkPermuta.Visible ? chkPermuta.PreferredSize.Width + EstiloModerno.S(10) : 0;
+            int anchoPermuta = chkPermuta.Visible ? chkPermuta.PreferredSize.Width + EstiloModerno.S(10) : 0;
             chkPermuta.Location = new Point(w - EstiloModerno.S(16) - chkPermuta.PreferredSize.Width, EstiloModerno.S(18));
-            lblNombreFigura.SetBounds(left, EstiloModerno.S(12), Math.Max(EstiloModerno.S(40), texto - kpLimite), EstiloModerno.S(32));
-            lblCupo.SetBounds(left, EstiloModerno.S(44), texto, EstiloModerno.S(20));
+            lblNombreFigura.SetBounds(left, EstiloModerno.S(12), Math.Max(EstiloModerno.S(40), anchoTexto - anchoPermuta), EstiloModerno.S(32));
+            lblCupo.SetBounds(left, EstiloModerno.S(44), anchoTexto, EstiloModerno.S(20));
 
             // Fila de entrada: NÚMERO · MONTO · botones del monto rápido.
             int yEtiq = EstiloModerno.S(70), yCampo = EstiloModerno.S(88), altCampo = EstiloModerno.S(48);
@@ -471,8 +471,8 @@ namespace Apuesta.Taquilla.UI
             campoNumeroM.SetBounds(left, yCampo, anchoNum, altCampo);
             int xMonto = campoNumeroM.Right + gap;
             int libre = w - EstiloModerno.S(16) - xMonto;
-            int anchoFiltro = EstiloModerno.S(52), gapFiltro = EstiloModerno.S(6);
-            int totalRapidos = 4 * anchoFiltro + 3 * gapFiltro;
+            int anchoRapido = EstiloModerno.S(52), gapRapido = EstiloModerno.S(6);
+            int totalRapidos = 4 * anchoRapido + 3 * gapRapido;
             // At scale 1, the quick buttons need 4 × 52 + 3 × 6 = 226 plus 14 of gap and 110 for
             // the amount, so 350 in all. With 400 free they fit and the amount field gets min(170,
             // 400 − 14 − 226) = 160. Otherwise the amount gets the free width, clamped to the
@@ -486,7 +486,7 @@ namespace Apuesta.Taquilla.UI
             lblRapidoM.Visible = cabenRapidos;
             for (int i = 0; i < _rapidosM.Count; i++)
             {
-                _rapidosM[i].SetBounds(xRapidos + i * (anchoFiltro + gapFiltro), yCampo + EstiloModerno.S(5), anchoFiltro, altCampo - EstiloModerno.S(10));
+                _rapidosM[i].SetBounds(xRapidos + i * (anchoRapido + gapRapido), yCampo + EstiloModerno.S(5), anchoRapido, altCampo - EstiloModerno.S(10));
                 // A button shows only when the row fits and it holds an amount, so the fourth
                 // stays hidden for currencies with three quick amounts.
                 _rapidosM[i].Visible = cabenRapidos && _rapidosM[i].Tag is decimal;

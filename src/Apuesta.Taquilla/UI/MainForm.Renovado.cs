@@ -33,11 +33,10 @@ namespace Apuesta.Taquilla.UI
             // parent's colour, or PaletaRenovada.Fondo without a parent.
             p.Paint += (o, e) =>
             {
-                var color = p.Parent?.BackColor ?? PaletaRenovada.Fondo;
-                e.Graphics.Clear(color);
+                e.Graphics.Clear(p.Parent?.BackColor ?? PaletaRenovada.Fondo);
                 EstiloModerno.Suave(e.Graphics);
                 EstiloModerno.Rellenar(e.Graphics,
-                    new System.Drawing.RectangleF(0.5f, 0.5f, p.Width - 1.5f, p.Height - 1.5f),
+                    new RectangleF(0.5f, 0.5f, p.Width - 1.5f, p.Height - 1.5f),
                     EstiloModerno.S(10), _superficieR, PaletaRenovada.Borde);
             };
             // The rounded shape depends on the size, so a resize must repaint the whole card.
@@ -81,20 +80,20 @@ namespace Apuesta.Taquilla.UI
         {
             if (!_renovado) return;
             // Verde dólar en dólares; blanca en las demás divisas.
-            var dolar = usd ? EstiloModerno.VerdeDolar : Color.White;
+            var superficie = usd ? EstiloModerno.VerdeDolar : Color.White;
             // El texto de las jugadas se queda oscuro en ambas divisas.
             lvJugadas.ForeColor = PaletaRenovada.Texto;
             // Nothing to recolour when the surface and the list already have the target colour;
             // the text colour above is still applied.
-            if (dolar == _superficieR && lvJugadas.BackColor == dolar) return;
-            _superficieR = dolar;
+            if (superficie == _superficieR && lvJugadas.BackColor == superficie) return;
+            _superficieR = superficie;
             foreach (Control c in new Control[] {pnlSorteos, segDivisasR, segTiposR, pnlEspacioTiposR, lblSorteos, lstSorteos,
                 lblSeleccionados, lstSeleccionados, pnlFigura, lblNumeroFigura, lblNombreFigura, lblCupo, pnlEntrada,
                 lblNumero, lblMonto, chkPermuta, pnlDerecho, pnlResumen, lvJugadas })
-                c.BackColor = dolar;
+                c.BackColor = superficie;
             // The rounded panel paints its own fill, so its colour goes through Relleno rather
             // than BackColor.
-            tarSeleccionadosR.Relleno = dolar;
+            tarSeleccionadosR.Relleno = superficie;
             foreach (Control c in new Control[] {pnlSorteos, tarSeleccionadosR, pnlFigura, pnlEntrada, pnlDerecho})
                 c.Invalidate(true);
         }
@@ -103,12 +102,12 @@ namespace Apuesta.Taquilla.UI
         private void RenovadoJugadas()
         {
             if (!_renovado) return;
-            Color txt = lvJugadas.BackColor;
+            Color fondo = lvJugadas.BackColor;
             // Even rows take the list background and odd rows a shade: on white, rows 0,1,2 get
             // White, PaletaRenovada.Alterna, White; on any other background PaletaRenovada.AlternaDolar is the shade.
-            Color alt = txt == Color.White ? PaletaRenovada.Alterna : PaletaRenovada.AlternaDolar;
+            Color alt = fondo == Color.White ? PaletaRenovada.Alterna : PaletaRenovada.AlternaDolar;
             for (int i = 0; i < lvJugadas.Items.Count; i++)
-                lvJugadas.Items[i].BackColor = i % 2 == 0 ? txt : alt;
+                lvJugadas.Items[i].BackColor = i % 2 == 0 ? fondo : alt;
         }
 
         /// <summary>Enciende o apaga los controles de la interfaz renovada.</summary>

@@ -221,7 +221,7 @@ public partial class MainForm : Form
         var tipo = TipoReferencia();
         if (texto.Length == 0 || tipo is null)
         {
-            picFigura.Image = ImageStore.Get("Apuesta_Moneda_Color");
+            picFigura.Image = ImageStore.Get(ImageStore.Moneda);
             lblNumeroFigura.Text = "- -";
             lblNumeroFigura.ForeColor = Color.Black;
             lblNombreFigura.Text = "Jugada";
@@ -233,7 +233,7 @@ public partial class MainForm : Form
         if (EsJugadaMultiple(texto))
         {
             var numeros = NumerosAJugar(texto);
-            picFigura.Image = ImageStore.Get("Apuesta_Moneda_Color");
+            picFigura.Image = ImageStore.Get(ImageStore.Moneda);
             lblNumeroFigura.Text = texto;
             // The pattern is only playable when at least one reference game is a triple game;
             // otherwise it is shown in red.
@@ -257,7 +257,7 @@ public partial class MainForm : Form
             var juego = JuegosReferencia().FirstOrDefault(j => Catalogo.LetrasComodin(j).Contains(letra));
             if (juego is null)
             {
-                picFigura.Image = ImageStore.Get("Apuesta_Moneda_Color");
+                picFigura.Image = ImageStore.Get(ImageStore.Moneda);
                 lblNumeroFigura.Text = letra;
                 lblNumeroFigura.ForeColor = Color.Red;
                 lblNombreFigura.Text = "Comodín no disponible en estos sorteos";
@@ -272,12 +272,12 @@ public partial class MainForm : Form
         // triple de dígitos ("110")
         if (ReglasNumero.NormalizarTriple(texto) is { } triple)
         {
-            var tr = JuegosReferencia().FirstOrDefault(j => _cat.EsTriple(j));
-            picFigura.Image = ImageStore.Get("Apuesta_Moneda_Color");
+            var juegoTriple = JuegosReferencia().FirstOrDefault(j => _cat.EsTriple(j));
+            picFigura.Image = ImageStore.Get(ImageStore.Moneda);
             lblNumeroFigura.Text = triple;
-            lblNumeroFigura.ForeColor = tr is null ? Color.Red : Color.Black;
-            lblNombreFigura.Text = tr is null ? "Triple no disponible en estos sorteos"
-                : "Triple x" + tr.Multiplicador.ToString("0.##", System.Globalization.CultureInfo.InvariantCulture);
+            lblNumeroFigura.ForeColor = juegoTriple is null ? Color.Red : Color.Black;
+            lblNombreFigura.Text = juegoTriple is null ? "Triple no disponible en estos sorteos"
+                : "Triple x" + juegoTriple.Multiplicador.ToString("0.##", System.Globalization.CultureInfo.InvariantCulture);
             return;
         }
         var numero = ReglasNumero.Normalizar(texto, tipo);
@@ -286,11 +286,11 @@ public partial class MainForm : Form
             // The error text lists the accepted forms, e.g. a type allowing 0 but not 00 with
             // maximum 36 gives "0, 01-36", followed by any wildcard letters and "000-999" when a
             // triple game is present.
-            var letraValida = JuegosReferencia().SelectMany(j => Catalogo.LetrasComodin(j)).Distinct(StringComparer.Ordinal).OrderBy(x => x, StringComparer.Ordinal).ToList();
-            picFigura.Image = ImageStore.Get("Apuesta_Moneda_Color");
+            var letrasValidas = JuegosReferencia().SelectMany(j => Catalogo.LetrasComodin(j)).Distinct(StringComparer.Ordinal).OrderBy(x => x, StringComparer.Ordinal).ToList();
+            picFigura.Image = ImageStore.Get(ImageStore.Moneda);
             lblNumeroFigura.Text = texto;
             lblNumeroFigura.ForeColor = Color.Red;
-            lblNombreFigura.Text = "No válido (" + (tipo.PermiteCero ? "0, " : string.Empty) + (tipo.PermiteDobleCero ? "00, " : string.Empty) + "01-" + tipo.NumeroMaximo.ToString("00") + (letraValida.Count > 0 ? ", " + string.Join(", ", letraValida) : string.Empty) + (JuegosReferencia().Any(j => _cat.EsTriple(j)) ? ", 000-999" : string.Empty) + ")";
+            lblNombreFigura.Text = "No válido (" + (tipo.PermiteCero ? "0, " : string.Empty) + (tipo.PermiteDobleCero ? "00, " : string.Empty) + "01-" + tipo.NumeroMaximo.ToString("00") + (letrasValidas.Count > 0 ? ", " + string.Join(", ", letrasValidas) : string.Empty) + (JuegosReferencia().Any(j => _cat.EsTriple(j)) ? ", 000-999" : string.Empty) + ")";
             return;
         }
         lblNumeroFigura.ForeColor = Color.Black;
@@ -299,23 +299,23 @@ public partial class MainForm : Form
         // terminals.
         if (!tipo.MuestraFigura)
         {
-            picFigura.Image = ImageStore.Get("Apuesta_Moneda_Color");
+            picFigura.Image = ImageStore.Get(ImageStore.Moneda);
             lblNombreFigura.Text = tipo.EsTriple ? "Terminal (2 últimos dígitos)" : string.Empty;
         }
         else
         {
             // Básico/Selva: el número vale para varios juegos con nombres distintos — todos, no sólo el primero
-            var juegos = JuegosReferencia()
+            var tipos = JuegosReferencia()
                 .Select(j => _cat.TipoNumeracion(j))
                 .Where(t => t is not null && t.MuestraFigura && !t.EsTriple && ReglasNumero.Normalizar(numero, t!) == numero)
                 .Select(t => t!).GroupBy(t => t.Id).Select(g => g.First()).ToList();
             // Keeps only types that show figures, are not triples and normalize the number to the
             // same text, one per type Id; names differing only in case are merged.
-            var figuras = juegos.Select(t => Figuras.Nombre(numero, t)).Distinct(StringComparer.OrdinalIgnoreCase).ToList();
+            var figuras = tipos.Select(t => Figuras.Nombre(numero, t)).Distinct(StringComparer.OrdinalIgnoreCase).ToList();
             if (figuras.Count == 0) figuras.Add(Figuras.Nombre(numero, tipo));
             // The image uses the matching type only when all games agree on one name; otherwise it
             // falls back to the reference type.
-            var tipoImg = figuras.Count == 1 && juegos.Count > 0 ? juegos[0] : tipo;
+            var tipoImg = figuras.Count == 1 && tipos.Count > 0 ? tipos[0] : tipo;
             picFigura.Image = ImageStore.Figura(numero, tipoImg);
             lblNombreFigura.Text = string.Join(" / ", figuras);
         }

@@ -20,6 +20,7 @@ using System.Drawing.Printing;
 using System.Globalization;
 using System.Linq;
 using System.Net.Http;
+using System.Text;
 using System.Threading.Tasks;
 using System.Windows.Forms;
 
@@ -53,11 +54,11 @@ namespace Apuesta.Taquilla.UI
             lvJugadas.Items.Clear();
             foreach (JugadaVenta j in _jugadas)
             {
-                TipoJuegoDto n = _cat.TipoNumeracion(j.Juego);
+                TipoJuegoDto tipo = _cat.TipoNumeracion(j.Juego);
                 // The number gets a figure name cut to 6 characters when its numbering type shows
                 // figures or the number is a letter; otherwise the bare number is shown. `Tag`
                 // keeps the play itself so selection handlers can map rows back to `_jugadas`.
-                var it = new ListViewItem((n != null && n.MuestraFigura) || ReglasNumero.EsLetra(j.Numero)
+                var it = new ListViewItem((tipo != null && tipo.MuestraFigura) || ReglasNumero.EsLetra(j.Numero)
                     ? j.Numero + " " + Figuras.Abreviar(_cat.NombreFigura(j.Juego, j.Numero), 6) : j.Numero) { Tag = j };
                 it.SubItems.Add(j.Descripcion);
                 it.SubItems.Add(Catalogo.Monto(j.Monto, _divisa));
@@ -250,8 +251,7 @@ namespace Apuesta.Taquilla.UI
             string imp = PrinterService.ImpresoraActual(_cat.Taquilla.NombreImpresora);
             // When the ticket preview is enabled, the lock panel is hidden first so the preview
             // window and any error are in front.
-            bool trasPanel = LocalSettings.Actual.VisualizarTicket;
-            if (trasPanel) MostrarPanel(false);
+            if (LocalSettings.Actual.VisualizarTicket) MostrarPanel(false);
             // El ticket queda confirmado en el servidor, así que sea como sea que termine
             // esto el cajero se queda con una venta vendida. Si el aviso se esconde detrás
             // del panel de bloqueo no lo lee nadie y parece que no se vendió.
@@ -374,10 +374,10 @@ namespace Apuesta.Taquilla.UI
             // The time comes from `ServerClock`, not the local PC. `es-ES` day names are
             // lowercase, so the first letter is upper-cased; the hour uses a 12-hour clock with
             // invariant AM/PM.
-            DateTime n = ServerClock.Now;
-            string dia = n.ToString("dddd dd/MM", CultureInfo.GetCultureInfo("es-ES"));
+            DateTime ahora = ServerClock.Now;
+            string dia = ahora.ToString("dddd dd/MM", CultureInfo.GetCultureInfo("es-ES"));
             lblFecha.Text = char.ToUpper(dia[0]) + dia.Substring(1) + " ";
-            lblHora.Text = n.ToString("hh:mm:ss tt", CultureInfo.InvariantCulture);
+            lblHora.Text = ahora.ToString("hh:mm:ss tt", CultureInfo.InvariantCulture);
             ModernoReloj();
         }
 
@@ -414,7 +414,7 @@ namespace Apuesta.Taquilla.UI
             // `marcas` runs parallel to the text, with one flag per character, true for characters
             // of the results. For an announcement "HOLA", the first 10 characters ("   HOLA   ")
             // are false, the results are true, and the trailing spaces and dash are false.
-            var sb = new System.Text.StringBuilder();
+            var sb = new StringBuilder();
             var marcas = new List<bool>();
             Action<string, bool> agregar = (s, m) => { sb.Append(s); for (int i = 0; i < s.Length; i++) marcas.Add(m); };
 
@@ -510,7 +510,7 @@ namespace Apuesta.Taquilla.UI
             // `Trim` drops the outer spaces left when the name or hour is empty. Figure and bonus
             // are appended only when present, and the whole text is upper-cased using `es-ES`
             // rules.
-            var t = new System.Text.StringBuilder((NombreResultado(x) + " " + Catalogo.HoraBonita(x.Hora) + " " + x.Numero).Trim());
+            var t = new StringBuilder((NombreResultado(x) + " " + Catalogo.HoraBonita(x.Hora) + " " + x.Numero).Trim());
             if (!string.IsNullOrWhiteSpace(x.Figura)) t.Append(' ').Append(x.Figura.Trim());
             if (!string.IsNullOrWhiteSpace(x.Bono)) t.Append(" + ").Append(x.Bono.Trim());
             return t.ToString().ToUpper(CultureInfo.GetCultureInfo("es-ES"));
@@ -650,7 +650,7 @@ namespace Apuesta.Taquilla.UI
 
         private void mnuAtajos_Click(object sender, EventArgs e)
         {
-            var sb = new System.Text.StringBuilder();
+            var sb = new StringBuilder();
             sb.AppendLine("Enter  : pasar de número a monto / agregar jugada");
             sb.AppendLine("F12 o Esc : vender e imprimir");
             sb.AppendLine("F2  : borrar la lista de jugadas");

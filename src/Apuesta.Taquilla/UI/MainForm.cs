@@ -242,7 +242,7 @@ namespace Apuesta.Taquilla.UI
             btnBuscar.FlatStyle = FlatStyle.Flat; btnBuscar.FlatAppearance.BorderSize = 0;
             btnBuscar.BackColor = Color.White; btnBuscar.Cursor = Cursors.Hand; btnBuscar.TabStop = false;
             // The magnifier image is scaled to a 20-pixel thumbnail to fit the 28x29 button.
-            btnBuscar.Image = ImageStore.Miniatura("lupa", ImageStore.Get("apuesta_search"), 20);
+            btnBuscar.Image = ImageStore.Miniatura("lupa", ImageStore.Get(ImageStore.Buscar), 20);
             btnBuscar.ImageAlign = ContentAlignment.MiddleCenter;
             btnBuscar.Click += (o, a) => BuscarFigura();
             pnlEntrada.Controls.Add(btnBuscar);
@@ -268,8 +268,8 @@ namespace Apuesta.Taquilla.UI
 
             var ico = ImageStore.IconoAplicacion();
             if (ico != null) Icon = ico;
-            picImprimiendo.Image = ImageStore.Get("Computer_Hardware_Print_icon");
-            picFigura.Image = ImageStore.Get("Apuesta_Moneda_Color");
+            picImprimiendo.Image = ImageStore.Get(ImageStore.Impresora);
+            picFigura.Image = ImageStore.Get(ImageStore.Moneda);
             Ui.TooltipSimple(lblCupo,
                 "Cupo disponible",
                 "Lo que todavía se puede vender de este número en los sorteos seleccionados (el menor). Se actualiza con F5.");
@@ -323,8 +323,7 @@ namespace Apuesta.Taquilla.UI
             // The title shows "(ninguna)" when no printer resolves for the configured name.
             Text = $"Apuestas {ApiClient.Actual.VersionVisible} - {t.Nombre} <{t.Grupo}>  Usuario: {t.Usuario}  Impresora: {PrinterService.ImpresoraActual(t.NombreImpresora) ?? "(ninguna)"}";
 
-            bool tripletas = _cat.HayTripletas;
-            mnuTripleta.Visible = tripletas;
+            mnuTripleta.Visible = _cat.HayTripletas;
 
             if (primeraVez || _divisa == null || !MismasDivisas())
             {
