@@ -342,8 +342,8 @@ namespace Apuesta.Taquilla.UI
 			urgente = d.TotalMinutes < 10;
 			if (d <= TimeSpan.Zero) return "cerrado";
 			if (d.TotalMinutes < 10) return ((int)d.TotalMinutes).ToString("00") + ":" + d.Seconds.ToString("00");
-			if (d.TotalMinutes < 60) return ((int)d.TotalMinutes) + "m";
-			return ((int)d.TotalHours) + "h " + d.Minutes.ToString("00") + "m";
+			if (d.TotalMinutes < 60) return (int)d.TotalMinutes + "m";
+			return (int)d.TotalHours + "h " + d.Minutes.ToString("00") + "m";
 		}
 
 		protected override void OnPaint(PaintEventArgs e)
@@ -428,8 +428,8 @@ namespace Apuesta.Taquilla.UI
 			var color = urgente ? EstiloModerno.Naranja : EstiloModerno.Gris;
 			if (urgente)
 			{
-				int io = EstiloModerno.S(12);
-				EstiloModerno.Icono(g, "reloj", new RectangleF(derecha - anchoFalta, b.Y + (b.Height - io) / 2f, io, io), color, 2.4f);
+				int lado = EstiloModerno.S(12);
+				EstiloModerno.Icono(g, "reloj", new RectangleF(derecha - anchoFalta, b.Y + (b.Height - lado) / 2f, lado, lado), color, 2.4f);
 			}
 			EstiloModerno.Texto(g, falta, fFalta,
 				new Rectangle(derecha - anchoFalta, b.Y, anchoFalta, b.Height), color, TextFormatFlags.Right);
@@ -818,11 +818,11 @@ namespace Apuesta.Taquilla.UI
 			if (origen == null || lado <= 0) return null;
 			// The key depends only on clave and lado, so one clave must always stand for the same
 			// picture; the cached bitmap is shared by every caller.
-			string clave1 = "mini." + lado + "." + clave;
+			string claveMiniatura = "mini." + lado + "." + clave;
 			lock (Cache)
 			{
 				Image yaHecha;
-				if (Cache.TryGetValue(clave1, out yaHecha) && yaHecha != null) return yaHecha;
+				if (Cache.TryGetValue(claveMiniatura, out yaHecha) && yaHecha != null) return yaHecha;
 				var bm = new Bitmap(lado, lado);
 				using (var g = Graphics.FromImage(bm))
 				{
@@ -836,7 +836,7 @@ namespace Apuesta.Taquilla.UI
 					int h = Math.Max(1, (int)Math.Round(origen.Height * f));
 					g.DrawImage(origen, (lado - w) / 2, (lado - h) / 2, w, h);
 				}
-				Cache[clave1] = bm;
+				Cache[claveMiniatura] = bm;
 				return bm;
 			}
 		}

@@ -79,10 +79,10 @@ namespace Apuesta.Taquilla.UI
                 case "BLOCKED":
                 case "PC_UNAUTHORIZED":
                     return;
-                case "NOT_FOUND":
+                case ErrorCodes.NotFound:
                     titulo = "No encontrado";
                     break;
-                case "VERSION_NOT_SUPPORTED":
+                case ErrorCodes.VersionNotSupported:
                     titulo = "Actualización requerida";
                     break;
                 default:
@@ -190,8 +190,6 @@ namespace Apuesta.Taquilla.UI
         public static readonly Font FuenteMuyGrande = new Font("Arial", 20f, FontStyle.Bold);
     }
 
-    // MINI BASES DE FORMULARIOS
-
     /// <summary>Base para formularios que se abren sobre la ventana principal.</summary>
     public class FormBase : Form
     {
@@ -272,8 +270,6 @@ namespace Apuesta.Taquilla.UI
         }
     }
 
-    // UTILIDADES DE UI / SESIÓN
-
     /// <summary>
     /// Flujo compartido de la ventana de venta: valida el total con divisa, envía el ticket y resuelve los
     /// casos de contingencia (venta con jugadas ajustadas o eliminadas, ticket repetido, divisa inválida).
@@ -326,7 +322,7 @@ namespace Apuesta.Taquilla.UI
 
                 switch (r.Code)
                 {
-                    case "VENTA_CON_AJUSTES":
+                    case ErrorCodes.VentaConAjustes:
                         // In Preguntar mode, true from the adjustments form means the seller
                         // agreed to sell with the reduced amounts.
                         if (AjustesForm.Mostrar(owner, r.Error.Ajustes, enviadas, divisa, AjustesForm.Modo.Preguntar))
@@ -342,7 +338,7 @@ namespace Apuesta.Taquilla.UI
                         aplicarAjustes(r.Error.Ajustes);
                         return null;
 
-                    case "VENTA_SIN_JUGADAS":
+                    case ErrorCodes.VentaSinJugadas:
                         // With a list of removed plays, the form only informs (its result is
                         // ignored) and the removals are applied locally; without one, the server
                         // message is shown.
@@ -358,7 +354,7 @@ namespace Apuesta.Taquilla.UI
                         await refrescarSesion();
                         return null;
 
-                    case "TICKET_REPETIDO":
+                    case ErrorCodes.TicketRepetido:
                         if (Ui.Confirmar(owner, "¿Confirma que desea vender un ticket igual al anterior?", "Ticket repetido"))
                         {
                             // The resend carries PermitirRepetido so the server accepts the
@@ -368,7 +364,7 @@ namespace Apuesta.Taquilla.UI
                         }
                         return null;
 
-                    case "DIVISA_INVALIDA":
+                    case ErrorCodes.DivisaInvalida:
                         Ui.Error(owner, "La moneda seleccionada no está disponible en su taquilla.", "Moneda inválida");
                         // The session is refreshed after the currency error is shown.
                         await refrescarSesion();

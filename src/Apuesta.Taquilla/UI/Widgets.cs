@@ -247,12 +247,12 @@ namespace Apuesta.Taquilla.UI
                     // to the same pad as the title. For example, with Width 300, pad 16 and ancho
                     // 60, it starts at x 224.
                     int ancho = EstiloModerno.Ancho(Insignia, mini) + EstiloModerno.S(16);
-                    Rectangle r2 = new Rectangle(Width - pad - ancho, y + EstiloModerno.S(5), ancho,
+                    Rectangle pastilla = new Rectangle(Width - pad - ancho, y + EstiloModerno.S(5), ancho,
                         EstiloModerno.S(19));
                     // A radius of half the height turns the badge into a full pill.
-                    EstiloModerno.Rellenar(g, r2, r2.Height / 2f, Color.FromArgb(239, 232, 253),
+                    EstiloModerno.Rellenar(g, pastilla, pastilla.Height / 2f, EstiloModerno.MoradoSuave,
                         null);
-                    EstiloModerno.Texto(g, Insignia, mini, r2, EstiloModerno.Morado,
+                    EstiloModerno.Texto(g, Insignia, mini, pastilla, EstiloModerno.Morado,
                         TextFormatFlags.HorizontalCenter);
                 }
             }
