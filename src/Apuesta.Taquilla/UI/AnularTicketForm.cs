@@ -8,8 +8,10 @@
  * void needs a fresh search.
  */
 using System;
+using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
+using System.Threading.Tasks;
 using System.Windows.Forms;
 using Apuesta.Contracts;
 using Apuesta.Taquilla.Domain;
@@ -86,7 +88,7 @@ namespace Apuesta.Taquilla.UI
         }
 
         // Se obtienen los tickets con ese control y se toma el de hoy.
-        private async System.Threading.Tasks.Task Buscar()
+        private async Task Buscar()
         {
             // The checkbox is read once, so the whole search and _esUltimo use the same mode even
             // if the box changes while awaiting.
@@ -115,17 +117,17 @@ namespace Apuesta.Taquilla.UI
                     ApiResult<TicketDto> u = await ApiClient.Actual.UltimoTicketAsync();
                     // NOT_FOUND means the clerk has no last sale and falls through as no ticket;
                     // any other failure is reported and ends the search.
-                    if (!u.Ok && u.Code != "NOT_FOUND") { Ui.ErrorApi(this, u); return; }
+                    if (!u.Ok && u.Code != ErrorCodes.NotFound) { Ui.ErrorApi(this, u); return; }
                     t = u.Ok ? u.Data : null;
                 }
                 else
                 {
-                    ApiResult<System.Collections.Generic.List<TicketDto>> res = await ApiClient.Actual.BuscarTicketsAsync(control);
+                    ApiResult<List<TicketDto>> res = await ApiClient.Actual.BuscarTicketsAsync(control);
                     if (!res.Ok) { Ui.ErrorApi(this, res); return; }
                     // The same control number can appear on tickets from several days. Only the
                     // first one dated today by the server clock is kept, and a null list counts as
                     // empty.
-                    t = (res.Data ?? new System.Collections.Generic.List<TicketDto>())
+                    t = (res.Data ?? new List<TicketDto>())
                         .FirstOrDefault(x => x.Fecha.Date == ServerClock.Today);
                 }
                 // A number or checkbox changed while awaiting makes this result stale.
@@ -146,7 +148,7 @@ namespace Apuesta.Taquilla.UI
                 _esUltimo = ultimo;
                 detalle.Mostrar(_ticket, _cat);
                 // Only Estado 0 enables voiding; any other state is named in a warning.
-                btnAnular.Enabled = _ticket.Estado == 0;
+                btnAnular.Enabled = _ticket.Estado == EstadoTicket.Pendiente;
                 if (btnAnular.Enabled)
                 {
                     btnAnular.Focus();
@@ -192,28 +194,28 @@ namespace Apuesta.Taquilla.UI
                 }
 
                 // Dejamos reintentar el serial solo si fue un error del serial.
-                btnAnular.Enabled = (res.Code == "SERIAL_INVALIDO");
+                btnAnular.Enabled = (res.Code == ErrorCodes.SerialInvalido);
                 // Every other code leaves voiding off until a new search. Known codes show the
                 // server's message or a fixed text, and unknown ones go to the generic API error
                 // display.
                 switch (res.Code)
                 {
-                    case "TOO_LATE":
+                    case ErrorCodes.TooLate:
                         Ui.Aviso(this, res.Mensaje, "Tiempo excedido");
                         break;
-                    case "SORTEO_CERRADO":
+                    case ErrorCodes.SorteoCerrado:
                         Ui.Aviso(this, res.Mensaje, "No se puede anular");
                         break;
-                    case "SERIAL_INVALIDO":
+                    case ErrorCodes.SerialInvalido:
                         Ui.Error(this, "El serial no corresponde a este ticket.", "Serial inválido");
                         break;
-                    case "IS_ANULADO":
+                    case ErrorCodes.IsAnulado:
                         Ui.Aviso(this, res.Mensaje, "Ya anulado");
                         break;
-                    case "IS_PAGADO":
+                    case ErrorCodes.IsPagado:
                         Ui.Aviso(this, res.Mensaje, "Ticket pagado");
                         break;
-                    case "NOT_FOUND":
+                    case ErrorCodes.NotFound:
                         Ui.Aviso(this, "Ticket no encontrado, verifique los datos.", "No encontrado");
                         break;
                     default:

@@ -23,7 +23,7 @@ namespace Apuesta.Taquilla.UI
         /// Ticket currently shown; it is null when nothing was found or when the number box was
         /// edited after the last search.
         /// </summary>
-        private Apuesta.Contracts.TicketDto _ticket;
+        private TicketDto _ticket;
 
         /// <summary>Pagar un ticket ganador. Funciona con tickets de cualquier día.</summary>
         public PagarTicketForm(Catalogo cat)
@@ -86,7 +86,7 @@ namespace Apuesta.Taquilla.UI
                 }
 
                 // Los que todavía se pueden pagar (activos).
-                var activos = todos.FindAll(t => t.Estado == (int)EstadoTicket.Activo);
+                var activos = todos.FindAll(t => t.Estado == EstadoTicket.Activo);
                 // Selection rule: a single result is taken directly even if it is not active.
                 // Otherwise a single active ticket wins. Otherwise the dialog lists the active
                 // tickets when there are two or more, else all of them. Example: three tickets
@@ -103,8 +103,8 @@ namespace Apuesta.Taquilla.UI
                 detalle.Mostrar(_ticket, _cat);
                 // Only active tickets can be paid; any other state is shown with Pay left
                 // disabled.
-                btnPagar.Enabled = _ticket.Estado == (int)EstadoTicket.Activo;
-                if (_ticket.Estado == (int)EstadoTicket.Activo) btnPagar.Focus();
+                btnPagar.Enabled = _ticket.Estado == EstadoTicket.Activo;
+                if (_ticket.Estado == EstadoTicket.Activo) btnPagar.Focus();
             }
             finally
             {
@@ -135,7 +135,7 @@ namespace Apuesta.Taquilla.UI
                     MostrarError(r);
                     // Si el serial estaba mal se permite reintentar; si no, no tiene caso.
                     // _ticket is null when the number was edited while awaiting, and Pay stays off.
-                    btnPagar.Enabled = _ticket?.Estado == (int)EstadoTicket.Activo && r.Code == "SERIAL_INVALIDO";
+                    btnPagar.Enabled = _ticket?.Estado == EstadoTicket.Activo && r.Code == ErrorCodes.SerialInvalido;
                     return;
                 }
 
@@ -160,22 +160,22 @@ namespace Apuesta.Taquilla.UI
         {
             switch (r.Code)
             {
-                case "NOT_FOUND":
+                case ErrorCodes.NotFound:
                     Ui.Aviso(this, "Ticket no encontrado, verifique los datos.", "No encontrado");
                     break;
-                case "SERIAL_INVALIDO":
+                case ErrorCodes.SerialInvalido:
                     Ui.Error(this, "El serial no corresponde a este ticket.", "Serial inválido");
                     break;
-                case "IS_NOT_WINNER":
+                case ErrorCodes.IsNotWinner:
                     Ui.Aviso(this, "Este ticket no es ganador.", "Ticket inválido");
                     break;
-                case "HAS_OPEN_JUGADAS":
+                case ErrorCodes.HasOpenJugadas:
                     Ui.Aviso(this, "No se puede pagar: el ticket tiene jugadas esperando resultado.", "Ticket inválido");
                     break;
-                case "IS_ANULADO":
+                case ErrorCodes.IsAnulado:
                     Ui.Aviso(this, "No se puede pagar un ticket anulado.", "Ticket inválido");
                     break;
-                case "IS_PAGADO":
+                case ErrorCodes.IsPagado:
                     Ui.Aviso(this, "Este ticket ya fue pagado.", "Ticket inválido");
                     break;
                 case "PREMIO_CADUCADO":

@@ -80,7 +80,7 @@ namespace Apuesta.Taquilla.UI
                     return;
                 }
 
-                var todos = r.Data ?? new System.Collections.Generic.List<TicketDto>();
+                var todos = r.Data ?? new List<TicketDto>();
                 if (todos.Count == 0)
                 {
                     Ui.Aviso(this, "No se encontró un ticket N° " + control + " vendido por usted.", "No encontrado");
@@ -88,11 +88,11 @@ namespace Apuesta.Taquilla.UI
                 }
 
                 // Se prefieren los tickets de la moneda de venta actual.
-                var delDia = todos.FindAll(t => t.DivisaId == _divisa.Id);
+                var deLaDivisa = todos.FindAll(t => t.DivisaId == _divisa.Id);
                 // Unlike payment, Elegir is called even for a single candidate. It receives only
                 // tickets in the selling currency when any exist, else all of them, so a currency
                 // mismatch can still be reported.
-                var seleccion = ElegirTicketDialog.Elegir(this, delDia.Count > 0 ? delDia : todos, _cat,
+                var seleccion = ElegirTicketDialog.Elegir(this, deLaDivisa.Count > 0 ? deLaDivisa : todos, _cat,
                                    "Hay varios tickets N° " + control + " (de distintos días). Elija el que va a repetir:");
                 if (seleccion == null) return;
                 // Reached only when no ticket matched the currency. The cashier is told the
@@ -349,7 +349,7 @@ namespace Apuesta.Taquilla.UI
             this.pnlBotones.Size = new Size(684, 50);
             this.pnlBotones.TabIndex = 2;
 
-            this.btnCargar.Anchor = ((AnchorStyles)((AnchorStyles.Top | AnchorStyles.Right)));
+            this.btnCargar.Anchor = AnchorStyles.Top | AnchorStyles.Right;
             this.btnCargar.Enabled = false;
             this.btnCargar.Font = new Font("Arial", 10F, FontStyle.Bold);
             this.btnCargar.Location = new Point(522, 9);
@@ -360,7 +360,7 @@ namespace Apuesta.Taquilla.UI
             this.btnCargar.UseVisualStyleBackColor = true;
             this.btnCargar.Click += new EventHandler(this.btnCargar_Click);
 
-            this.btnCancelar.Anchor = ((AnchorStyles)((AnchorStyles.Top | AnchorStyles.Right)));
+            this.btnCancelar.Anchor = AnchorStyles.Top | AnchorStyles.Right;
             this.btnCancelar.DialogResult = DialogResult.Cancel;
             this.btnCancelar.Location = new Point(410, 9);
             this.btnCancelar.Name = "btnCancelar";

@@ -81,11 +81,11 @@ namespace Apuesta.Taquilla.UI
             cboEstado.Items.AddRange(new object[]
             {
                 new OpcionEstado { Valor = null, Nombre = "Todos" },
-                new OpcionEstado { Valor = 0, Nombre = "Pendientes" },
-                new OpcionEstado { Valor = 1, Nombre = "Ganadores" },
-                new OpcionEstado { Valor = 2, Nombre = "Pagados" },
-                new OpcionEstado { Valor = 3, Nombre = "Perdedores" },
-                new OpcionEstado { Valor = -1, Nombre = "Anulados" }
+                new OpcionEstado { Valor = EstadoTicket.Pendiente, Nombre = "Pendientes" },
+                new OpcionEstado { Valor = EstadoTicket.Ganador, Nombre = "Ganadores" },
+                new OpcionEstado { Valor = EstadoTicket.Pagado, Nombre = "Pagados" },
+                new OpcionEstado { Valor = EstadoTicket.Perdedor, Nombre = "Perdedores" },
+                new OpcionEstado { Valor = EstadoTicket.Anulado, Nombre = "Anulados" }
             });
             cboEstado.SelectedIndex = 0;
 
@@ -96,7 +96,7 @@ namespace Apuesta.Taquilla.UI
         }
 
         private DivisaDto Divisa { get { return cboDivisa.SelectedItem as DivisaDto; } }
-        private int? Estado { get { var o = cboEstado.SelectedItem as OpcionEstado; return o == null ? (int?)null : o.Valor; } }
+        private int? Estado { get { var o = cboEstado.SelectedItem as OpcionEstado; return o == null ? null : o.Valor; } }
 
         private async void ReporteTicketsForm_Shown(object sender, EventArgs e) { await Buscar(); }
         private async void btnBuscar_Click(object sender, EventArgs e) { await Buscar(); }
@@ -148,14 +148,14 @@ namespace Apuesta.Taquilla.UI
                 // Example: ticket A (Total 10, state 2, Premio 50) and ticket B (Total 5, state
                 // -1) give Tickets: 2, Venta: 10, Premios: 50, Pagado: 50, Anulados: 1. The ticket
                 // count includes cancelled tickets, but the amounts do not.
-                var activos = _lista.Where(t => t.Estado != -1).ToList();
+                var activos = _lista.Where(t => t.Estado != EstadoTicket.Anulado).ToList();
                 lblTotales.Text = string.Format(
                     "Tickets: {0}    Venta: {1}    Premios: {2}    Pagado: {3}    Anulados: {4}",
                     _lista.Count,
                     Catalogo.Monto(activos.Sum(t => t.Total), divisa),
                     Catalogo.Monto(activos.Sum(t => t.Premio), divisa),
-                    Catalogo.Monto(activos.Where(t => t.Estado == 2).Sum(t => t.Premio), divisa),
-                    _lista.Count(t => t.Estado == -1));
+                    Catalogo.Monto(activos.Where(t => t.Estado == EstadoTicket.Pagado).Sum(t => t.Premio), divisa),
+                    _lista.Count(t => t.Estado == EstadoTicket.Anulado));
             }
             finally
             {

@@ -104,10 +104,10 @@ namespace Apuesta.Taquilla.UI
             try
             {
                 grid.Rows.Clear();
-                var b = await ApiClient.Actual.ReporteVentasAsync(divisa.Id, dtpDesde.Value.Date, dtpHasta.Value.Date);
+                var r = await ApiClient.Actual.ReporteVentasAsync(divisa.Id, dtpDesde.Value.Date, dtpHasta.Value.Date);
                 // On failure the grid is left cleared and the report is discarded.
-                if (!b.Ok) { _reporte = null; Ui.ErrorApi(this, b, "No se pudo cargar el reporte."); return; }
-                _reporte = b.Data;
+                if (!r.Ok) { _reporte = null; Ui.ErrorApi(this, r, "No se pudo cargar el reporte."); return; }
+                _reporte = r.Data;
                 // ComisionPct is a fraction, so 0.125 is shown as "12.5%".
                 foreach (var i in _reporte.Items)
                     grid.Rows.Add(i.Juego, Catalogo.Monto(i.Venta), Catalogo.Monto(i.Premio), Catalogo.Monto(i.Pagado),

@@ -10,7 +10,9 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Globalization;
 using System.Linq;
+using System.Threading.Tasks;
 using System.Windows.Forms;
+using Apuesta.Contracts;
 using Apuesta.Taquilla.Domain;
 using Apuesta.Taquilla.Infrastructure;
 
@@ -67,7 +69,7 @@ namespace Apuesta.Taquilla.UI
         /// Parses Hora with the invariant culture, so "14:30" gives 14:30:00; blank or unparsable
         /// text gives TimeSpan.MinValue, so such rows sort last within their day.
         /// </summary>
-        private static TimeSpan HoraDe(Apuesta.Contracts.ResultadoDto x)
+        private static TimeSpan HoraDe(ResultadoDto x)
         {
             DateTime d;
             return !string.IsNullOrWhiteSpace(x.Hora)
@@ -79,7 +81,7 @@ namespace Apuesta.Taquilla.UI
         private async void ResultadosForm_Shown(object sender, EventArgs e) { await Buscar(); }
         private async void btnBuscar_Click(object sender, EventArgs e) { await Buscar(); }
 
-        private async System.Threading.Tasks.Task Buscar()
+        private async Task Buscar()
         {
             if (_cargando)
             {
@@ -95,7 +97,7 @@ namespace Apuesta.Taquilla.UI
                 // than showing the previous rows.
                 grid.Rows.Clear();
                 int? juego = (cboJuego.SelectedItem as OpcionJuego)?.Id;
-                ApiResult<List<Apuesta.Contracts.ResultadoDto>> r =
+                ApiResult<List<ResultadoDto>> r =
                     await ApiClient.Actual.ResultadosAsync(dtpFecha.Value.Date, juego);
                 if (!r.Ok)
                 {
@@ -106,7 +108,7 @@ namespace Apuesta.Taquilla.UI
                 // Null data counts as no rows. Without the checkbox the server's order is kept;
                 // with it, rows go by date, then by time, newest first, and ties by the shown
                 // name.
-                IEnumerable<Apuesta.Contracts.ResultadoDto> filas = r.Data ?? new List<Apuesta.Contracts.ResultadoDto>();
+                IEnumerable<ResultadoDto> filas = r.Data ?? new List<ResultadoDto>();
                 if (chkRecientes.Checked)
                 {
                     filas = filas.OrderByDescending(x => x.Fecha.Date)
@@ -114,7 +116,7 @@ namespace Apuesta.Taquilla.UI
                         .ThenBy(x => string.IsNullOrWhiteSpace(x.SorteoNombre) ? x.Juego : x.SorteoNombre);
                 }
 
-                foreach (Apuesta.Contracts.ResultadoDto x in filas)
+                foreach (ResultadoDto x in filas)
                 {
                     grid.Rows.Add(
                         string.IsNullOrWhiteSpace(x.SorteoNombre) ? x.Juego : x.SorteoNombre,

@@ -79,12 +79,12 @@ namespace Apuesta.Taquilla.UI
             lblVendido.Text = "Vendido el " + t.CreatedAt.ToString("dd/MM/yyyy hh:mm tt", Cultura);
             // The checks run in order: a void date (state -1) wins over a paid date (state 2). The
             // open-play count shows only when neither applies, so the extra line may stay empty.
-            if (t.Estado == -1 && t.AnuladoAt.HasValue)
+            if (t.Estado == EstadoTicket.Anulado && t.AnuladoAt.HasValue)
             {
                 lblExtra.Text = "Anulado el " + t.AnuladoAt.Value.ToString("dd/MM/yyyy hh:mm tt", Cultura);
                 lblExtra.BackColor = Color.IndianRed;
             }
-            else if (t.Estado == 2 && t.PagadoAt.HasValue)
+            else if (t.Estado == EstadoTicket.Pagado && t.PagadoAt.HasValue)
             {
                 lblExtra.Text = "Pagado el " + t.PagadoAt.Value.ToString("dd/MM/yyyy hh:mm tt", Cultura);
                 lblExtra.BackColor = Color.LightSkyBlue;
@@ -118,7 +118,7 @@ namespace Apuesta.Taquilla.UI
                 // light green. Plays in state -1 get grey text, and state 0 gets yellow. Any other
                 // state keeps the default style.
                 if (j.Estado == 2)
-                    grid.Rows[r].DefaultCellStyle.BackColor = t.Estado == 2 ? Color.LightSkyBlue : Color.LightGreen;
+                    grid.Rows[r].DefaultCellStyle.BackColor = t.Estado == EstadoTicket.Pagado ? Color.LightSkyBlue : Color.LightGreen;
                 else if (j.Estado == -1)
                     grid.Rows[r].DefaultCellStyle.ForeColor = Color.Gray;
                 else if (j.Estado == 0)
@@ -131,13 +131,13 @@ namespace Apuesta.Taquilla.UI
         {
             switch (estado)
             {
-                case -1: return Color.IndianRed;
-                case 1: return Color.LightGreen;
-                case 2: return Color.LightSkyBlue;
-                case 0: return Color.NavajoWhite;
+                case EstadoTicket.Anulado: return Color.IndianRed;
+                case EstadoTicket.Ganador: return Color.LightGreen;
+                case EstadoTicket.Pagado: return Color.LightSkyBlue;
+                case EstadoTicket.Pendiente: return Color.NavajoWhite;
                 // `Color.Empty` leaves the banner label with no colour of its own, so it takes its
                 // parent's background.
-                case 3: return Color.Empty;
+                case EstadoTicket.Perdedor: return Color.Empty;
                 default: return Color.Gainsboro;
             }
         }

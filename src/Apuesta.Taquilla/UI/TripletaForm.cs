@@ -306,7 +306,7 @@ namespace Apuesta.Taquilla.UI
             txt.ForeColor = txt.TextLength > 0 && n == null ? Color.Red : Color.Black;
             // The figure image appears only for a valid number in a type that shows figures;
             // otherwise the generic coin image is used.
-            pic.Image = n != null && tipo.MuestraFigura ? ImageStore.Figura(n, tipo) : ImageStore.Get("Apuesta_Moneda_Color");
+            pic.Image = n != null && tipo.MuestraFigura ? ImageStore.Figura(n, tipo) : ImageStore.Get(ImageStore.Moneda);
         }
 
         private void LimpiarFiguras() { txtFig1.Clear(); txtFig2.Clear(); txtFig3.Clear(); ActualizarFiguras(); }

@@ -8,6 +8,13 @@
  * whether the clerk pressed Imprimir.
  */
 namespace Apuesta.Taquilla.UI;
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Drawing;
+using System.Drawing.Drawing2D;
+using System.Threading.Tasks;
+using System.Windows.Forms;
 using Apuesta.Contracts;
 using Apuesta.Taquilla.Infrastructure;
 using Apuesta.Taquilla.Domain;
@@ -16,51 +23,51 @@ using Apuesta.Taquilla.Printing;
 /// <summary>
 /// Header panel painted entirely by OnPaint; all sizes go through EstiloModerno.S.
 /// </summary>
-internal sealed class CabeceraVentana : System.Windows.Forms.Panel
+internal sealed class CabeceraVentana : Panel
 {
-    private readonly System.Windows.Forms.Form _ventana;
-    public CabeceraVentana(System.Windows.Forms.Form ventana)
+    private readonly Form _ventana;
+    public CabeceraVentana(Form ventana)
     {
         _ventana = ventana;
         // User painting, full redraw on resize and double buffering keep the gradient from
         // smearing or flickering as the window is resized.
-        this.SetStyle(System.Windows.Forms.ControlStyles.UserPaint | System.Windows.Forms.ControlStyles.ResizeRedraw
-            | System.Windows.Forms.ControlStyles.AllPaintingInWmPaint | System.Windows.Forms.ControlStyles.OptimizedDoubleBuffer, true);
+        this.SetStyle(ControlStyles.UserPaint | ControlStyles.ResizeRedraw
+            | ControlStyles.AllPaintingInWmPaint | ControlStyles.OptimizedDoubleBuffer, true);
         // The header draws the form's Text, so any title change must repaint it.
         ventana.TextChanged += delegate { this.Invalidate(); };
     }
 
-    protected override void OnPaint(System.Windows.Forms.PaintEventArgs e)
+    protected override void OnPaint(PaintEventArgs e)
     {
-        System.Drawing.Graphics g = e.Graphics;
-        System.Drawing.Rectangle rectangle = this.ClientRectangle;
+        Graphics g = e.Graphics;
+        Rectangle area = this.ClientRectangle;
         // A zero-size client area (minimized or collapsed) is skipped, because LinearGradientBrush
         // rejects an empty rectangle.
-        if (rectangle.Width <= 0 || rectangle.Height <= 0) return;
-        using (System.Drawing.Drawing2D.LinearGradientBrush marca = new System.Drawing.Drawing2D.LinearGradientBrush(rectangle,
-            EstiloModerno.MoradoOscuro, EstiloModerno.MoradoClaro, System.Drawing.Drawing2D.LinearGradientMode.Horizontal))
+        if (area.Width <= 0 || area.Height <= 0) return;
+        using (LinearGradientBrush marca = new LinearGradientBrush(area,
+            EstiloModerno.MoradoOscuro, EstiloModerno.MoradoClaro, LinearGradientMode.Horizontal))
         {
             // Three-stop blend: dark at the left edge, the middle colour at 60% of the width,
             // light at the right.
-            marca.InterpolationColors = new System.Drawing.Drawing2D.ColorBlend(3)
+            marca.InterpolationColors = new ColorBlend(3)
             {
                 Colors = new[] { EstiloModerno.MoradoOscuro, EstiloModerno.Morado, EstiloModerno.MoradoClaro },
                 Positions = new[] { 0f, 0.6f, 1f },
             };
-            g.FillRectangle(marca, rectangle);
+            g.FillRectangle(marca, area);
         }
         // Gold strip S(3) high along the bottom edge; the text area computed below stops above it.
-        using (System.Drawing.SolidBrush linea = new System.Drawing.SolidBrush(EstiloModerno.Oro))
-            g.FillRectangle(linea, 0, rectangle.Height - EstiloModerno.S(3), rectangle.Width, EstiloModerno.S(3));
+        using (SolidBrush linea = new SolidBrush(EstiloModerno.Oro))
+            g.FillRectangle(linea, 0, area.Height - EstiloModerno.S(3), area.Width, EstiloModerno.S(3));
         EstiloModerno.Suave(g);
         // Left edge of the text; it moves right past the logo when one is found, otherwise the
         // text starts at S(14).
         int izquierda = EstiloModerno.S(14);
-        System.Drawing.Image logo = ImageStore.Get("Apuesta_small_Ng");
+        Image logo = ImageStore.Get(ImageStore.LogoPequeno);
         if (logo != null)
         {
-            System.Drawing.Rectangle destino = EstiloModerno.Ajustar(logo.Size, new System.Drawing.Rectangle(izquierda, EstiloModerno.S(6),
-                EstiloModerno.S(50), rectangle.Height - EstiloModerno.S(14)));
+            Rectangle destino = EstiloModerno.Ajustar(logo.Size, new Rectangle(izquierda, EstiloModerno.S(6),
+                EstiloModerno.S(50), area.Height - EstiloModerno.S(14)));
             g.DrawImage(logo, destino);
             izquierda = destino.Right + EstiloModerno.S(10);
         }
@@ -69,8 +76,8 @@ internal sealed class CabeceraVentana : System.Windows.Forms.Panel
         string titulo = completo;
         string subtitulo = null;
         // Requiring sep > 0 means a title that begins with " (" is not split.
-        int sep = completo.IndexOf(" (", System.StringComparison.Ordinal);
-        if (sep > 0 && completo.EndsWith(")", System.StringComparison.Ordinal))
+        int sep = completo.IndexOf(" (", StringComparison.Ordinal);
+        if (sep > 0 && completo.EndsWith(")", StringComparison.Ordinal))
         {
             titulo = completo.Substring(0, sep);
             // The length drops the " (" and the closing ")": "Caja (abc)" has sep 4, so
@@ -79,24 +86,24 @@ internal sealed class CabeceraVentana : System.Windows.Forms.Panel
             if (subtitulo.Length > 0) subtitulo = char.ToUpper(subtitulo[0]) + subtitulo.Substring(1);
         }
         // The text width never drops below 10 pixels, even when the logo leaves little room.
-        int ancho = System.Math.Max(10, rectangle.Width - izquierda - EstiloModerno.S(12));
-        int alto = rectangle.Height - EstiloModerno.S(3);
+        int ancho = Math.Max(10, area.Width - izquierda - EstiloModerno.S(12));
+        int alto = area.Height - EstiloModerno.S(3);
         // Headers shorter than S(50) use the smaller title size.
-        System.Drawing.Font fuenteTitulo = EstiloModerno.F(rectangle.Height < EstiloModerno.S(50) ? 11.25f : 12.75f, System.Drawing.FontStyle.Bold);
+        Font fuenteTitulo = EstiloModerno.F(area.Height < EstiloModerno.S(50) ? 11.25f : 12.75f, FontStyle.Bold);
         // An empty subtitle, as in "Caja ()", falls back to a single vertically full title.
         if (string.IsNullOrEmpty(subtitulo))
         {
             EstiloModerno.Texto(g, titulo, fuenteTitulo,
-                new System.Drawing.Rectangle(izquierda, 0, ancho, alto), System.Drawing.Color.White);
+                new Rectangle(izquierda, 0, ancho, alto), Color.White);
             return;
         }
         // With a subtitle, the title takes the top half of the area above the gold strip and the
         // subtitle the rest.
         int mitad = alto / 2;
         EstiloModerno.Texto(g, titulo, fuenteTitulo,
-            new System.Drawing.Rectangle(izquierda, EstiloModerno.S(2), ancho, mitad), System.Drawing.Color.White);
-        EstiloModerno.Texto(g, subtitulo, EstiloModerno.F(8.25f, System.Drawing.FontStyle.Regular),
-            new System.Drawing.Rectangle(izquierda, mitad, ancho, alto - mitad - EstiloModerno.S(2)), EstiloModerno.Lila);
+            new Rectangle(izquierda, EstiloModerno.S(2), ancho, mitad), Color.White);
+        EstiloModerno.Texto(g, subtitulo, EstiloModerno.F(8.25f, FontStyle.Regular),
+            new Rectangle(izquierda, mitad, ancho, alto - mitad - EstiloModerno.S(2)), EstiloModerno.Lila);
     }
 }
 
@@ -106,23 +113,23 @@ public class VerTicketForm : FormBase
     /// <summary>
     /// Passed on to the detail view and the picker dialog.
     /// </summary>
-    private readonly Apuesta.Taquilla.Domain.Catalogo _cat;
+    private readonly Catalogo _cat;
     /// <summary>
     /// When set, Form_Shown fills the box and runs a lookup at once; with _fechaInicial it is the
     /// exact lookup.
     /// </summary>
     private readonly int? _controlInicial;
-    private readonly System.DateTime? _fechaInicial;
+    private readonly DateTime? _fechaInicial;
 
-    private System.ComponentModel.IContainer components;
-    private System.Windows.Forms.Panel pnlBusqueda;
-    private System.Windows.Forms.Button btnAccion;
-    private System.Windows.Forms.Label lblAyuda;
-    private System.Windows.Forms.TextBox txtControl;
-    private System.Windows.Forms.Label lblControl;
+    private IContainer components;
+    private Panel pnlBusqueda;
+    private Button btnAccion;
+    private Label lblAyuda;
+    private TextBox txtControl;
+    private Label lblControl;
     private TicketDetalleView detalle;
 
-    public VerTicketForm(Apuesta.Taquilla.Domain.Catalogo cat, int? control = null, System.DateTime? fecha = null)
+    public VerTicketForm(Catalogo cat, int? control = null, DateTime? fecha = null)
     {
         InitializeComponent();
         _cat = cat;
@@ -137,7 +144,7 @@ public class VerTicketForm : FormBase
     /// Runs after the form is visible, so any error dialogs from the lookup have an owner on
     /// screen.
     /// </summary>
-    private async void Form_Shown(object sender, System.EventArgs e)
+    private async void Form_Shown(object sender, EventArgs e)
     {
         if (_controlInicial.HasValue)
         {
@@ -148,13 +155,13 @@ public class VerTicketForm : FormBase
         else txtControl.Focus();
     }
 
-    private async void btnAccion_Click(object sender, System.EventArgs e) => await Buscar();
+    private async void btnAccion_Click(object sender, EventArgs e) => await Buscar();
 
     /// <summary>
     /// Muestra todos los tickets con ese número vendidos por el usuario, de cualquier día: el control
     /// se repite cada día.
     /// </summary>
-    private async System.Threading.Tasks.Task Buscar()
+    private async Task Buscar()
     {
         // A failed parse leaves 0, so empty input is rejected by the next line; MaxLength 9 keeps
         // any typed number below int.MaxValue.
@@ -164,14 +171,14 @@ public class VerTicketForm : FormBase
         // The finally block re-enables the button, restores the cursor and selects the number for
         // the next entry on every exit path, including the early returns.
         btnAccion.Enabled = false;
-        this.Cursor = System.Windows.Forms.Cursors.WaitCursor;
+        this.Cursor = Cursors.WaitCursor;
         try
         {
-            ApiResult<System.Collections.Generic.List<Apuesta.Contracts.TicketDto>> respuesta = await ApiClient.Actual.BuscarTicketsAsync(control);
+            ApiResult<List<TicketDto>> respuesta = await ApiClient.Actual.BuscarTicketsAsync(control);
             if (!respuesta.Ok) { Ui.ErrorApi(this, respuesta); return; }
 
             // A null list from a successful call is treated as no results.
-            var tickets = respuesta.Data ?? new System.Collections.Generic.List<Apuesta.Contracts.TicketDto>();
+            var tickets = respuesta.Data ?? new List<TicketDto>();
             if (tickets.Count == 0)
             {
                 detalle.Limpiar("No encontrado");
@@ -187,30 +194,30 @@ public class VerTicketForm : FormBase
         finally
         {
             btnAccion.Enabled = true;
-            this.Cursor = System.Windows.Forms.Cursors.Default;
+            this.Cursor = Cursors.Default;
             txtControl.SelectAll();
             txtControl.Focus();
         }
     }
 
     /// <summary>Muestra un ticket ya identificado con su número y fecha exactos.</summary>
-    private async System.Threading.Tasks.Task MostrarExacto(int control, System.DateTime fecha)
+    private async Task MostrarExacto(int control, DateTime fecha)
     {
         btnAccion.Enabled = false;
-        this.Cursor = System.Windows.Forms.Cursors.WaitCursor;
+        this.Cursor = Cursors.WaitCursor;
         try
         {
-            ApiResult<Apuesta.Contracts.TicketDto> respuesta = await ApiClient.Actual.ConsultarTicketAsync(control, fecha);
+            ApiResult<TicketDto> respuesta = await ApiClient.Actual.ConsultarTicketAsync(control, fecha);
             if (respuesta.Ok) { detalle.Mostrar(respuesta.Data, _cat); return; }
             // A NOT_FOUND code is shown only in the detail view; any other failure gets the API
             // error dialog.
-            if (respuesta.Code == "NOT_FOUND") { detalle.Limpiar("No encontrado"); return; }
+            if (respuesta.Code == ErrorCodes.NotFound) { detalle.Limpiar("No encontrado"); return; }
             Ui.ErrorApi(this, respuesta);
         }
         finally
         {
             btnAccion.Enabled = true;
-            this.Cursor = System.Windows.Forms.Cursors.Default;
+            this.Cursor = Cursors.Default;
             txtControl.SelectAll();
             txtControl.Focus();
         }
@@ -228,73 +235,73 @@ public class VerTicketForm : FormBase
     /// </summary>
     private void InitializeComponent()
     {
-        pnlBusqueda = new System.Windows.Forms.Panel();
-        btnAccion = new System.Windows.Forms.Button();
-        lblAyuda = new System.Windows.Forms.Label();
-        txtControl = new System.Windows.Forms.TextBox();
-        lblControl = new System.Windows.Forms.Label();
+        pnlBusqueda = new Panel();
+        btnAccion = new Button();
+        lblAyuda = new Label();
+        txtControl = new TextBox();
+        lblControl = new Label();
         detalle = new TicketDetalleView();
         pnlBusqueda.SuspendLayout();
         this.SuspendLayout();
 
         // pnlBusqueda
-        pnlBusqueda.BackColor = System.Drawing.Color.White;
+        pnlBusqueda.BackColor = Color.White;
         pnlBusqueda.Controls.Add(btnAccion);
         pnlBusqueda.Controls.Add(lblAyuda);
         pnlBusqueda.Controls.Add(txtControl);
         pnlBusqueda.Controls.Add(lblControl);
-        pnlBusqueda.Dock = System.Windows.Forms.DockStyle.Top;
+        pnlBusqueda.Dock = DockStyle.Top;
         pnlBusqueda.Name = "pnlBusqueda";
-        pnlBusqueda.Size = new System.Drawing.Size(560, 66);
+        pnlBusqueda.Size = new Size(560, 66);
         pnlBusqueda.TabIndex = 0;
 
         // lblControl
         lblControl.AutoSize = true;
-        lblControl.Location = new System.Drawing.Point(12, 8);
+        lblControl.Location = new Point(12, 8);
         lblControl.Name = "lblControl";
         lblControl.TabIndex = 0;
         lblControl.Text = "Ticket N°";
 
         // txtControl
-        txtControl.Font = new System.Drawing.Font("Arial", 14f, System.Drawing.FontStyle.Bold);
-        txtControl.Location = new System.Drawing.Point(12, 26);
+        txtControl.Font = new Font("Arial", 14f, FontStyle.Bold);
+        txtControl.Location = new Point(12, 26);
         txtControl.MaxLength = 9;
         txtControl.Name = "txtControl";
-        txtControl.Size = new System.Drawing.Size(130, 29);
+        txtControl.Size = new Size(130, 29);
         txtControl.TabIndex = 0;
-        txtControl.TextAlign = System.Windows.Forms.HorizontalAlignment.Center;
+        txtControl.TextAlign = HorizontalAlignment.Center;
 
         // lblAyuda
         lblAyuda.AutoSize = true;
-        lblAyuda.ForeColor = System.Drawing.Color.Gray;
-        lblAyuda.Location = new System.Drawing.Point(290, 34);
+        lblAyuda.ForeColor = Color.Gray;
+        lblAyuda.Location = new Point(290, 34);
         lblAyuda.Name = "lblAyuda";
         lblAyuda.TabIndex = 2;
         lblAyuda.Text = "Se buscan sus tickets de cualquier día";
 
         // btnAccion
-        btnAccion.Font = new System.Drawing.Font("Arial", 10f, System.Drawing.FontStyle.Bold);
-        btnAccion.Location = new System.Drawing.Point(156, 24);
+        btnAccion.Font = new Font("Arial", 10f, FontStyle.Bold);
+        btnAccion.Location = new Point(156, 24);
         btnAccion.Name = "btnAccion";
-        btnAccion.Size = new System.Drawing.Size(120, 33);
+        btnAccion.Size = new Size(120, 33);
         btnAccion.TabIndex = 1;
         btnAccion.Text = "Buscar";
         btnAccion.UseVisualStyleBackColor = true;
         btnAccion.Click += btnAccion_Click;
 
         // detalle
-        detalle.Dock = System.Windows.Forms.DockStyle.Fill;
+        detalle.Dock = DockStyle.Fill;
         detalle.Name = "detalle";
         detalle.TabIndex = 1;
 
         // VerTicketForm
         this.AcceptButton = btnAccion;
-        this.AutoScaleDimensions = new System.Drawing.SizeF(6f, 13f);
-        this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
-        this.ClientSize = new System.Drawing.Size(560, 460);
+        this.AutoScaleDimensions = new SizeF(6f, 13f);
+        this.AutoScaleMode = AutoScaleMode.Font;
+        this.ClientSize = new Size(560, 460);
         this.Controls.Add(detalle);
         this.Controls.Add(pnlBusqueda);
-        this.MinimumSize = new System.Drawing.Size(560, 400);
+        this.MinimumSize = new Size(560, 400);
         this.Name = "VerTicketForm";
         this.Text = "Ver ticket";
         this.Shown += Form_Shown;
@@ -307,16 +314,16 @@ public class VerTicketForm : FormBase
 /// <summary>Vista previa del ticket.</summary>
 public class VistaPreviaForm : FormBase
 {
-    private System.ComponentModel.IContainer components;
-    private System.Windows.Forms.TextBox txtTexto;
-    private System.Windows.Forms.Panel pnlBotones;
-    private System.Windows.Forms.Button btnImprimir;
-    private System.Windows.Forms.Button btnCancelar;
+    private IContainer components;
+    private TextBox txtTexto;
+    private Panel pnlBotones;
+    private Button btnImprimir;
+    private Button btnCancelar;
 
     public VistaPreviaForm() { InitializeComponent(); }
 
     /// <summary>Retorna true si se confirma la impresion.</summary>
-    public static bool Confirmar(System.Windows.Forms.IWin32Window owner, string texto, string titulo)
+    public static bool Confirmar(IWin32Window owner, string texto, string titulo)
     {
         using (VistaPreviaForm f = new VistaPreviaForm())
         {
@@ -330,7 +337,7 @@ public class VistaPreviaForm : FormBase
             f.txtTexto.Select(0, 0);
             // Only the Imprimir button returns OK; Cancelar, Escape or closing the window give
             // false.
-            return f.ShowDialog(owner) == System.Windows.Forms.DialogResult.OK;
+            return f.ShowDialog(owner) == DialogResult.OK;
         }
     }
 
@@ -342,61 +349,61 @@ public class VistaPreviaForm : FormBase
 
     private void InitializeComponent()
     {
-        txtTexto = new System.Windows.Forms.TextBox();
-        pnlBotones = new System.Windows.Forms.Panel();
-        btnImprimir = new System.Windows.Forms.Button();
-        btnCancelar = new System.Windows.Forms.Button();
+        txtTexto = new TextBox();
+        pnlBotones = new Panel();
+        btnImprimir = new Button();
+        btnCancelar = new Button();
         pnlBotones.SuspendLayout();
         this.SuspendLayout();
 
         // txtTexto
-        txtTexto.BackColor = System.Drawing.Color.White;
-        txtTexto.Dock = System.Windows.Forms.DockStyle.Fill;
-        txtTexto.Font = new System.Drawing.Font("Consolas", 10f);
-        txtTexto.Location = new System.Drawing.Point(0, 0);
+        txtTexto.BackColor = Color.White;
+        txtTexto.Dock = DockStyle.Fill;
+        txtTexto.Font = new Font("Consolas", 10f);
+        txtTexto.Location = new Point(0, 0);
         txtTexto.Multiline = true;
         txtTexto.Name = "txtTexto";
         txtTexto.ReadOnly = true;
-        txtTexto.ScrollBars = System.Windows.Forms.ScrollBars.Vertical;
-        txtTexto.Size = new System.Drawing.Size(372, 348);
+        txtTexto.ScrollBars = ScrollBars.Vertical;
+        txtTexto.Size = new Size(372, 348);
         txtTexto.TabIndex = 1;
         txtTexto.TabStop = false;
 
         // pnlBotones
         pnlBotones.Controls.Add(btnImprimir);
         pnlBotones.Controls.Add(btnCancelar);
-        pnlBotones.Dock = System.Windows.Forms.DockStyle.Bottom;
-        pnlBotones.Location = new System.Drawing.Point(0, 348);
+        pnlBotones.Dock = DockStyle.Bottom;
+        pnlBotones.Location = new Point(0, 348);
         pnlBotones.Name = "pnlBotones";
-        pnlBotones.Size = new System.Drawing.Size(372, 50);
+        pnlBotones.Size = new Size(372, 50);
         pnlBotones.TabIndex = 0;
 
         // btnImprimir
-        btnImprimir.Anchor = System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Right;
-        btnImprimir.DialogResult = System.Windows.Forms.DialogResult.OK;
-        btnImprimir.Location = new System.Drawing.Point(224, 8);
+        btnImprimir.Anchor = AnchorStyles.Top | AnchorStyles.Right;
+        btnImprimir.DialogResult = DialogResult.OK;
+        btnImprimir.Location = new Point(224, 8);
         btnImprimir.Name = "btnImprimir";
-        btnImprimir.Size = new System.Drawing.Size(106, 32);
+        btnImprimir.Size = new Size(106, 32);
         btnImprimir.TabIndex = 0;
         btnImprimir.Text = "Imprimir";
         btnImprimir.UseVisualStyleBackColor = true;
 
         // btnCancelar
-        btnCancelar.Anchor = System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Right;
-        btnCancelar.DialogResult = System.Windows.Forms.DialogResult.Cancel;
-        btnCancelar.Location = new System.Drawing.Point(112, 8);
+        btnCancelar.Anchor = AnchorStyles.Top | AnchorStyles.Right;
+        btnCancelar.DialogResult = DialogResult.Cancel;
+        btnCancelar.Location = new Point(112, 8);
         btnCancelar.Name = "btnCancelar";
-        btnCancelar.Size = new System.Drawing.Size(106, 32);
+        btnCancelar.Size = new Size(106, 32);
         btnCancelar.TabIndex = 1;
         btnCancelar.Text = "Cancelar";
         btnCancelar.UseVisualStyleBackColor = true;
 
         // VistaPreviaForm
         this.AcceptButton = btnImprimir;
-        this.AutoScaleDimensions = new System.Drawing.SizeF(6f, 13f);
-        this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
+        this.AutoScaleDimensions = new SizeF(6f, 13f);
+        this.AutoScaleMode = AutoScaleMode.Font;
         this.CancelButton = btnCancelar;
-        this.ClientSize = new System.Drawing.Size(372, 398);
+        this.ClientSize = new Size(372, 398);
         this.Controls.Add(txtTexto);
         this.Controls.Add(pnlBotones);
         this.Name = "VistaPreviaForm";
